@@ -1,0 +1,24 @@
+using System;
+using TelneVo.Library;
+using TelneVo.Library.GUI;
+using TelneVo.Data;
+using TelneVo.Data.ProgramData;
+
+namespace TelneVo.Extensions.ModelGauge
+{
+    internal class ConfigurationPage : RegisterGridViewContainedPage
+    {
+
+        public ConfigurationPage() : base()
+        {
+            RegisterGridViewGroup = "Configuration";
+        }
+
+        protected override void OnHALReady(EventArgs e)
+        {
+            // Set up here rather than in the constructor, since the CONFIG bit group is read from
+            // HAL.
+            this.SetupRegisterGridView<Bit>(HAL.GroupBits("CONFIG"));
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using ProtocolCoreModule.Interface;
+using ProtocolCoreModule.Structure;
+
+
+namespace ProtocolCoreModule
+{
+}
