@@ -288,7 +288,7 @@ namespace MeldaVia.FT232HMPSSED
                         listDev.Add(
                             listDev.Count.ToString() + ","
                             + dev.SerialNumber + ","
-                            + dev.ID + ", "
+                            + dev.ID + ","
                             + dev.Description);
                     }
                     else
@@ -757,7 +757,7 @@ namespace MeldaVia.FT232HMPSSED
                 {
                     result = false;
                 }
-                for (int i = 0; i <= bytes2read ; i++)
+                for (int i = 0; i < bytes2read; i++)
                     ReadBuffer[i] = ftInputBuffer[i+1];
             }
             else
@@ -788,7 +788,7 @@ namespace MeldaVia.FT232HMPSSED
             ftIIC_Set_Stop();
             ftIIC_CMD_byte_rcv((Byte)(bytes2read));
 
-            for (int i = 0; i <= bytes2read; i++)
+            for (int i = 0; i < bytes2read; i++)
                 ReadBuffer[i] = ftInputBuffer[i];
             return (result);
         }
