@@ -11,8 +11,6 @@ using System.Linq.Expressions;
 using USBCaptureService;
 using ProdigyFramework.ComponentModel;
 using ProdigyFramework.Enums;
-using Hardcodet.Wpf.TaskbarNotification;
-using LibUsbDotNet;
 using ProdigyFramework;
 using ProdigyCaptureTrayApplication.Interfaces;
 using ProdigyCaptureTrayApplication.Model;

@@ -180,7 +180,7 @@ namespace ProdigyCaptureTrayApplication.ViewModel
 
         void LoadConfiguration()
         {
-            String configFile = String.Format("{0}\\{1}", appPath, "Configuration.xml");
+            String configFile = Path.Combine(appPath, "Configuration.xml");
             if (File.Exists(configFile) == true)
             {
                 var serializer = new XmlSerializer(typeof(SettingsViewModel));
@@ -192,7 +192,7 @@ namespace ProdigyCaptureTrayApplication.ViewModel
 
         void SaveConfiguration()
         {
-            String configFile = String.Format("{0}\\{1}",appPath, "Configuration.xml");
+            String configFile = Path.Combine(appPath, "Configuration.xml");
             if (File.Exists(configFile) == true)
             {
                 var serializer = new XmlSerializer(typeof(SettingsViewModel));

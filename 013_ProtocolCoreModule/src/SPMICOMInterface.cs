@@ -1,5 +1,4 @@
 using ProtocolCoreModule.Interface;
-using ProtocolCoreModule.Protocol.SPMI;
 using ProtocolCoreModule.Structure;
 using System;
 using System.Runtime.InteropServices;

@@ -9,7 +9,6 @@ using ProdigyCaptureTrayApplication.ViewModel;
 using System.Collections.ObjectModel;
 using ProtocolCoreModule.Interface;
 using System.IO.Ports;
-using ProdigyFramework.Services;
 using System.Threading.Tasks;
 using System.ComponentModel;
 using System.Threading;
@@ -248,7 +247,7 @@ namespace ProtocolCoreModule
                     return (byte)(writeCount + 2);
                 case eCMDTYPE.REG_ZERO_WRITE:
                     return 1;
-                case eCMDTYPE.Packet_Error:
+                case eCMDTYPE.NO_RESPONSE:
                     return 0;
                 case eCMDTYPE.REG_WRITE:
                     return (byte)4;
@@ -320,9 +319,9 @@ namespace ProtocolCoreModule
 
         public static eResponseFlag StopCapture()
         {
-            // Only an online decode can be stopped; an offline trace replay or an idle session
+            // Only a live decode can be stopped; an offline trace replay or an idle session
             // returns Invalid_Data.
-            if (SessionConfiguration.IsDecodeActive && SessionConfiguration.SourceType == eSourceType.Online)
+            if (SessionConfiguration.IsDecodeActive && SessionConfiguration.SourceType == eSourceType.Live)
             {
                 Task.Factory.StartNew(() =>
                 {

@@ -122,9 +122,8 @@ namespace ProtocolCoreModule.Model
                     {
                         return eResponseFlag.Device_Err_Max;
                     }
-                case eNodeType.Slave:
-                case eNodeType.Symmetrical:
-                case eNodeType.Switch:
+                case eNodeType.SPMI_Slave:
+                case eNodeType.I2C_Slave:
                     if (NodeDetail.DeviceType == eDeviceType.Internal)
                     {
                         // At most two internal slaves are allowed. They get ids 1 and 2 from the
@@ -282,7 +281,7 @@ namespace ProtocolCoreModule.Model
         /// <returns></returns>
         public static NodeStructure[] GetNodeList(eNodeType node)
         {
-            // Every non-Master type returns the slave list, because Slave, Symmetrical and Switch
+            // Every non-Master type returns the slave list, because SPMI_Slave and I2C_Slave
             // nodes are all stored there. The array is a snapshot of the list, but its
             // NodeStructure objects are the same ones the list holds.
             if (node == eNodeType.Master)

@@ -126,7 +126,7 @@ namespace ProtocolCoreModule.Model
 
             foreach (IScript script in scriptList)
             {
-                if (script.ScriptType == eScriptType.PD)
+                if (script.ScriptType == eScriptType.Sys)
                 {
                     scriptBytes.Add(Convert.ToByte(index));
                     scriptBytes.AddRange(GetSysBytes(script));
@@ -236,7 +236,7 @@ namespace ProtocolCoreModule.Model
         }
 
         /// <summary>
-        /// Builds one SlaveScript packet for nodeID plus its StartStop packet. PD steps use the
+        /// Builds one SlaveScript packet for nodeID plus its StartStop packet. Sys steps use the
         /// 6-byte slave timing form, and Bus and RegisterAccess steps use their response form.
         /// Other step types, Loop included, are skipped. Returns an empty list when nothing was
         /// added.
@@ -250,7 +250,7 @@ namespace ProtocolCoreModule.Model
 
             foreach (IScript script in scriptList)
             {
-                if (script.ScriptType == eScriptType.PD)
+                if (script.ScriptType == eScriptType.Sys)
                 {
                     temp.Add(Convert.ToByte(index));
                     temp.AddRange(GetSlaveSysBytes(script));
@@ -331,7 +331,7 @@ namespace ProtocolCoreModule.Model
             // and termination in bit 0. Example: a terminated single-master master gives
             // (1<<5)|8|1 = 0x29, and a non-terminated multi-master master with MID "3" gives
             // 0x20|8|6 = 0x2E. MID must be 0–3 to stay inside bits 1–2.
-            if (node.Termination == eTermination.Non_terminate)
+            if (node.Termination == eTerminationType.OFF)
             {
                 if (node.MasterMode == eMasterMode.Multiple)
                 {
@@ -362,7 +362,7 @@ namespace ProtocolCoreModule.Model
 
             // Byte 5 flags: bit 0 for protocol v2.0, bit 1 for a master in multi-master mode, bit
             // 2 for low_speed. A v2.0 multi-master low_speed master gives 0x07.
-            if (SPMIHostInterface.Version == PICSVersion.SPMI_v2_0)
+            if (SPMIHostInterface.Version == eVersion.two)
             {
                 if (node.MasterMode == eMasterMode.Multiple && node.NodeType == eNodeType.Master)
                 {
@@ -431,8 +431,8 @@ namespace ProtocolCoreModule.Model
                 data.Add(0x00);
                 data.Add(0x1C);
             }
-            // Byte 18 is the voltage level code: Default 0, one_2 1, low_speed 2, anything else 0.
-            if (node.VoltLevel == eVoltageLevel.Default)
+            // Byte 18 is the voltage level code: one_8 0, one_2 1, low_speed 2, anything else 0.
+            if (node.VoltLevel == eVoltageLevel.one_8)
             {
                 data.Add(0x00);
             }
@@ -500,7 +500,7 @@ namespace ProtocolCoreModule.Model
             data.Add(0x11);
             data.Add(0x00);
             data.Add(0x00);
-            if (node.Termination == eTermination.Non_terminate)
+            if (node.Termination == eTerminationType.OFF)
             {
                 data.Add((byte)((Getnodevalue(node.NodeType) << 5) | 16 | (GetMIDValue() << 1) | 0));
             }
@@ -575,7 +575,7 @@ namespace ProtocolCoreModule.Model
             data.Add(0x11);
             data.Add(0x00);
             data.Add(0x00);
-            if (node.Termination == eTermination.Non_terminate)
+            if (node.Termination == eTerminationType.OFF)
             {
                 data.Add((byte)((Getnodevalue(node.NodeType) << 5) | 0 | (GetMIDValue() << 1) | 0));
             }
@@ -1060,13 +1060,13 @@ namespace ProtocolCoreModule.Model
                     result.Add(0x00);
                     result.Add(0x00);
                     bool isVDDIOMicro = false;
-                    // The step's own voltage is sent only when some master node is a Micro at
+                    // The step's own voltage is sent only when some master node is External at
                     // low_speed. Otherwise, or when the value is not a table key, the 1.8 V code
                     // is sent. The master list is read from SPMIHostInterface on every call, so
                     // node changes affect scripts built later.
                     foreach (var master in SPMIHostInterface.GetDeviceList(eNodeType.Master))
                     {
-                        if ((master as NodeStructure).DeviceType == eDeviceType.Micro && (master as NodeStructure).VoltLevel == eVoltageLevel.low_speed)
+                        if ((master as NodeStructure).DeviceType == eDeviceType.External && (master as NodeStructure).VoltLevel == eVoltageLevel.low_speed)
                         {
                             isVDDIOMicro = true;
                             break;
@@ -1188,7 +1188,7 @@ namespace ProtocolCoreModule.Model
                     bool isVDDIOMicro = false;
                     foreach (var master in SPMIHostInterface.GetDeviceList(eNodeType.Master))
                     {
-                        if ((master as NodeStructure).DeviceType == eDeviceType.Micro && (master as NodeStructure).VoltLevel == eVoltageLevel.low_speed)
+                        if ((master as NodeStructure).DeviceType == eDeviceType.External && (master as NodeStructure).VoltLevel == eVoltageLevel.low_speed)
                         {
                             isVDDIOMicro = true;
                             break;
@@ -2062,7 +2062,7 @@ namespace ProtocolCoreModule.Model
         /// </summary>
         private static int GetReadBackValue(eReadBack readB)
         {
-            if (readB == eReadBack.Yes)
+            if (readB == eReadBack.Capable)
             {
                 return 0;
             }
@@ -2071,7 +2071,7 @@ namespace ProtocolCoreModule.Model
 
         private static int GetInterruptValue(eInterrupt intrpt)
         {
-            if (intrpt == eInterrupt.Yes)
+            if (intrpt == eInterrupt.Supported)
             {
                 return 0;
             }
@@ -2080,7 +2080,7 @@ namespace ProtocolCoreModule.Model
 
         /// <summary>
         /// Command 0x04, where byte 1 announces one payload byte after the 22-byte header: 0x08 for
-        /// low_speed, 0x0A for Default, 0x0C for one_2.
+        /// low_speed, 0x0A for one_8, 0x0C for one_2.
         /// </summary>
         public static byte[] GetVoltageBytes(eVoltageLevel volt)
         {
@@ -2111,7 +2111,7 @@ namespace ProtocolCoreModule.Model
             {
                 voltagebytes.Add(Convert.ToByte(0x08));
             }
-            else if (volt == eVoltageLevel.Default)
+            else if (volt == eVoltageLevel.one_8)
             {
                 voltagebytes.Add(Convert.ToByte(0x0A));
             }
@@ -2160,7 +2160,7 @@ namespace ProtocolCoreModule.Model
                 bytevalue = bytevalue |= 0x05;
             }
 
-            if (SPMIHostInterface.Version == PICSVersion.SPMI_v2_0)
+            if (SPMIHostInterface.Version == eVersion.two)
             {
                 bytevalue = bytevalue |= 0x02;
             }

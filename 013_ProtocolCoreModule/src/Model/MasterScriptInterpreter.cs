@@ -554,14 +554,14 @@ namespace ProtocolCoreModule.Model
 
                 foreach (NodeStructure master in SPMIHostInterface.GetDeviceList(eNodeType.Master))
                 {
-                    if (master.DeviceType == eDeviceType.GPS && master.VoltLevel == eVoltageLevel.low_speed)
+                    if (master.DeviceType == eDeviceType.External && master.VoltLevel == eVoltageLevel.low_speed)
                     {
                         hasSlowDevice = true;
                         break;
                     }
                 }
 
-                // A low-speed GPS master adds Volt between Freq and tCO.
+                // A low-speed External master adds Volt between Freq and tCO.
                 if (hasSlowDevice)
                 {
                     // A Freq of 0 is treated as not yet given and is checked before LastKeyword,
@@ -709,7 +709,7 @@ namespace ProtocolCoreModule.Model
                 // Only the first master is consulted; with no masters, S is never offered.
                 if (master.Length > 0)
                 {
-                    if (master[0].MasterMode == eMasterArbitrationMode.Enable)
+                    if (master[0].MasterMode == eMasterMode.Multiple)
                     {
                         list.Add("S");
                     }

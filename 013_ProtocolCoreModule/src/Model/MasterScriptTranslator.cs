@@ -47,8 +47,8 @@ namespace ProtocolCoreModule.Model
             Pointer pointer = new Pointer();
             interpreter.StructuralAnalysis(line, ref pointer);
 
-            // Lines of undefined type also become a system item carrying the timing values.
-            if (pointer.ScriptType == eScriptType.Undefined ||
+            // Sys lines, like master arbitration lines, become a system item carrying the timing values.
+            if (pointer.ScriptType == eScriptType.Sys ||
                 pointer.ScriptType == eScriptType.MasterArbitration)
             {
                 script = GetSystemInfo(pointer);
@@ -95,7 +95,7 @@ namespace ProtocolCoreModule.Model
                 // If the register address does not parse as hex, it stays 0.
                 Int32.TryParse(pointer.RegAddress, System.Globalization.NumberStyles.HexNumber, CultureInfo.CurrentCulture, out _nTemp);
                 spmi_message.RegAddress = _nTemp;
-                if (pointer.TransferType == eTransferType.WRITE
+                if (pointer.TransferType == eTransferType.Write
                     || pointer.TransferType == eTransferType.AUTHENTICATE)
                 {
                     spmi_message.DataWriteCount = GetWriteDataCount(pointer);
@@ -298,11 +298,11 @@ namespace ProtocolCoreModule.Model
 
 
             Boolean LowVoltage = false;
-            // Volt is taken from the script only when some master PMIC is at the low_speed level.
+            // Volt is taken from the script only when some External master is at the low_speed level.
             // Otherwise it keeps its default.
             foreach (Structure.NodeStructure node in SPMIHostInterface.GetDeviceList(eNodeType.Master))
             {
-                if (node.DeviceType == Structure.eHostDeviceType.PMIC && node.VoltLevel == Structure.eVoltageLevel.low_speed)
+                if (node.DeviceType == eDeviceType.External && node.VoltLevel == Structure.eVoltageLevel.low_speed)
                 {
                     LowVoltage = true;
                     break;

@@ -104,6 +104,7 @@ namespace ProtocolCoreModule.Model
         public void DecodeData()
         {
             decodeStart = true;
+            IsDecodeInProgress = true;
             Task.Factory.StartNew(() =>
             {
                 try
@@ -171,6 +172,7 @@ namespace ProtocolCoreModule.Model
                 finally
                 {
                     decodeStart = false;
+                    IsDecodeInProgress = false;
                 }
             });
         }
@@ -335,7 +337,7 @@ namespace ProtocolCoreModule.Model
 
                         if (!CheckOddParity(SSCValue) && (SSCValue != 0))
                         {
-                            OSPMIFrame.ErrorType.Add(eErrorType.CommandFieldParity);
+                            OSPMIFrame.ErrorType.Add(eErrorType.Cp);
                             resultHolder.Statistics.CommandErrorPacket++;
                         }
                         OSPMIFrame.Command = new PacketStructure
@@ -434,7 +436,7 @@ namespace ProtocolCoreModule.Model
                                             BPC = false;
                                             if (!CheckOddParity(packet))
                                             {
-                                                OSPMIFrame.ErrorType.Add(eErrorType.DataParity);
+                                                OSPMIFrame.ErrorType.Add(eErrorType.Dp);
                                                 resultHolder.Statistics.DataErrorPacket++;
                                             }
                                             rd_packets.Add(new PacketStructure
@@ -502,7 +504,7 @@ namespace ProtocolCoreModule.Model
                                                 // 2 = 0x14B has five set bits, so the check passes.
                                                 if (!CheckOddParity(Packet >> 2))
                                                 {
-                                                    OSPMIFrame.ErrorType.Add(eErrorType.DataParity);
+                                                    OSPMIFrame.ErrorType.Add(eErrorType.Dp);
                                                     resultHolder.Statistics.DataErrorPacket++;
                                                 }
                                                 wd_packets.Add(new PacketStructure
@@ -536,7 +538,7 @@ namespace ProtocolCoreModule.Model
                                                 BPC = true;
                                                 if (!CheckOddParity(Packet))
                                                 {
-                                                    OSPMIFrame.ErrorType.Add(eErrorType.DataParity);
+                                                    OSPMIFrame.ErrorType.Add(eErrorType.Dp);
                                                     resultHolder.Statistics.DataErrorPacket++;
                                                 }
                                                 wd_packets.Add(new PacketStructure
@@ -565,7 +567,7 @@ namespace ProtocolCoreModule.Model
                                         // only for version two.
                                         if (wd_packets.Last().AckNackType == eAcknowledgeType.NACK && SPMIHostInterface.Version == eVersion.two)
                                         {
-                                            OSPMIFrame.ErrorType.Add(eErrorType.AckFieldCheck);
+                                            OSPMIFrame.ErrorType.Add(eErrorType.Nack);
                                             resultHolder.Statistics.DataErrorPacket++;
                                         }
                                         OSPMIFrame.Data = wd_packets.ToArray();
@@ -606,7 +608,7 @@ namespace ProtocolCoreModule.Model
                                             OSPMIFrame.Command.AckNackType = (eAcknowledgeType)(Packet & 0x1);
                                             if (OSPMIFrame.Command.AckNackType == eAcknowledgeType.NACK)
                                             {
-                                                OSPMIFrame.ErrorType.Add(eErrorType.AckFieldCheck);
+                                                OSPMIFrame.ErrorType.Add(eErrorType.Nack);
                                                 resultHolder.Statistics.CommandErrorPacket++;
                                             }
                                             if (ClkEdgeIdx == -1)
@@ -636,7 +638,7 @@ namespace ProtocolCoreModule.Model
                                             OSPMIFrame.Command.AckNackType = (eAcknowledgeType)(Packet & 0x1);
                                             if (OSPMIFrame.Command.AckNackType == eAcknowledgeType.NACK)
                                             {
-                                                OSPMIFrame.ErrorType.Add(eErrorType.AckFieldCheck);
+                                                OSPMIFrame.ErrorType.Add(eErrorType.Nack);
                                                 resultHolder.Statistics.CommandErrorPacket++;
                                             }
                                         }
@@ -661,7 +663,7 @@ namespace ProtocolCoreModule.Model
                                             OSPMIFrame.Command.AckNackType = (eAcknowledgeType)(Packet & 0x1);
                                             if (OSPMIFrame.Command.AckNackType == eAcknowledgeType.NACK)
                                             {
-                                                OSPMIFrame.ErrorType.Add(eErrorType.AckFieldCheck);
+                                                OSPMIFrame.ErrorType.Add(eErrorType.Nack);
                                                 resultHolder.Statistics.CommandErrorPacket++;
                                             }
 
@@ -687,7 +689,7 @@ namespace ProtocolCoreModule.Model
                                             OSPMIFrame.Command.AckNackType = (eAcknowledgeType)(Packet & 0x1);
                                             if (OSPMIFrame.Command.AckNackType == eAcknowledgeType.NACK)
                                             {
-                                                OSPMIFrame.ErrorType.Add(eErrorType.AckFieldCheck);
+                                                OSPMIFrame.ErrorType.Add(eErrorType.Nack);
                                                 resultHolder.Statistics.CommandErrorPacket++;
                                             }
 
@@ -711,7 +713,7 @@ namespace ProtocolCoreModule.Model
                                             OSPMIFrame.Command.AckNackType = (eAcknowledgeType)(Packet & 0x1);
                                             if (OSPMIFrame.Command.AckNackType == eAcknowledgeType.NACK)
                                             {
-                                                OSPMIFrame.ErrorType.Add(eErrorType.AckFieldCheck);
+                                                OSPMIFrame.ErrorType.Add(eErrorType.Nack);
                                                 resultHolder.Statistics.CommandErrorPacket++;
                                             }
 
@@ -755,7 +757,7 @@ namespace ProtocolCoreModule.Model
 
                                                 if (!CheckOddParity(Packet))
                                                 {
-                                                    OSPMIFrame.ErrorType.Add(eErrorType.DataParity);
+                                                    OSPMIFrame.ErrorType.Add(eErrorType.Dp);
                                                     resultHolder.Statistics.DataErrorPacket++;
                                                 }
                                                 r_packets.Add(new PacketStructure
@@ -875,7 +877,7 @@ namespace ProtocolCoreModule.Model
 
                                             if (!CheckOddParity(packet))
                                             {
-                                                OSPMIFrame.ErrorType.Add(eErrorType.DataParity);
+                                                OSPMIFrame.ErrorType.Add(eErrorType.Dp);
                                                 resultHolder.Statistics.DataErrorPacket++;
                                             }
                                             rd_packets.Add(new PacketStructure
@@ -930,7 +932,7 @@ namespace ProtocolCoreModule.Model
 
                                             if (!CheckOddParity(packet))
                                             {
-                                                OSPMIFrame.ErrorType.Add(eErrorType.DataParity);
+                                                OSPMIFrame.ErrorType.Add(eErrorType.Dp);
                                                 resultHolder.Statistics.DataErrorPacket++;
                                             }
                                             rd_packets.Add(new PacketStructure
@@ -1029,7 +1031,7 @@ namespace ProtocolCoreModule.Model
             try
             {
                 //Checked only while reading a file
-                if (SPMIHostInterface.IsPICSMode && SessionConfiguration.SourceType == eSource.File)
+                if (SPMIHostInterface.IsPICSMode && SessionConfiguration.SourceType == eSourceType.Offline)
                 {
                     if (SPMIHostInterface.IsMasterScript)
                     {
@@ -1080,7 +1082,7 @@ namespace ProtocolCoreModule.Model
                     BPC = false;
                     if (!CheckOddParity(Packet))
                     {
-                        sPMIFrame.ErrorType.Add(eErrorType.AddressParity);
+                        sPMIFrame.ErrorType.Add(eErrorType.Ap);
                         resultHolder.Statistics.AddrerrorPacket++;
                     }
                     // With one address byte, AddressBPC decides. With several, only the last one
@@ -1164,7 +1166,7 @@ namespace ProtocolCoreModule.Model
                     BPC = false;
                     if (!CheckOddParity(Packet))
                     {
-                        sPMIFrame.ErrorType.Add(eErrorType.DataParity);
+                        sPMIFrame.ErrorType.Add(eErrorType.Dp);
                         resultHolder.Statistics.DataErrorPacket++;
                     }
 
@@ -1210,7 +1212,7 @@ namespace ProtocolCoreModule.Model
                     data_packets.Last().AckNackType = (eAcknowledgeType)(Packet & 0x1);
                     if(data_packets.Last().AckNackType == eAcknowledgeType.NACK)
                         {
-                        sPMIFrame.ErrorType.Add(eErrorType.AckFieldCheck);
+                        sPMIFrame.ErrorType.Add(eErrorType.Nack);
                         resultHolder.Statistics.DataErrorPacket++;
                         }
                     }
@@ -1219,7 +1221,7 @@ namespace ProtocolCoreModule.Model
                 // DataLengthCheck.
                 if (dataCount != 0 &&  data_packets.Count != dataCount)
                     {
-                    sPMIFrame.ErrorType.Add(eErrorType.DataLengthCheck);
+                    sPMIFrame.ErrorType.Add(eErrorType.Mis);
                     resultHolder.Statistics.DataErrorPacket++;
                     }
                 sPMIFrame.Data = data_packets.ToArray();

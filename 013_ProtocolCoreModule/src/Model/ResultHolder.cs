@@ -42,6 +42,19 @@ namespace ProtocolCoreModule.Model
             FrameCollection = new ObservableCollection<FrameStructure>();
             _statistics = new StatisticsRepository();
             DeviceEventLog = new List<string>();
+            try
+            {
+                CreateFrameView();
+            }
+            catch (Exception)
+            {
+                // No WPF here (as under Mono): the frames are kept without a view.
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void CreateFrameView()
+        {
             // Registers lockerobj with WPF so bound views can read FrameCollection while frames
             // are added from other threads. Code that changes the collection off the UI thread has
             // to hold the same lock. The registration covers only the collection created here.

@@ -392,15 +392,15 @@ namespace ProtocolCoreModule.Model
                 #region Response 단계
                 else if (pointer.LastKeyword == eKeywords.Response)
                 {
-                    // Request has no further fields. Data goes on to the Int1 to Int4 chain, and
-                    // Instruction goes on to the parity flag.
-                    if (pointer.Response == (byte)eSlaveType.Instruction)
+                    // Request has no further fields. Interrrupt goes on to the Int1 to Int4 chain,
+                    // Parity_Error to the parity flag and Normal_Operation to the arbitration flags.
+                    if (pointer.Response == (byte)eSlaveType.Parity_Error)
                         return eKeywords.DataParity;
-                    else if (pointer.Response == (byte)eSlaveType.Data)
+                    else if (pointer.Response == (byte)eSlaveType.Interrrupt)
                         return eKeywords.Int1;
                     else if (pointer.Response == (byte)eSlaveType.Request)
                         return eKeywords.NA;
-                    else if (pointer.Response == (byte)eSlaveType.Arbitration)
+                    else if (pointer.Response == (byte)eSlaveType.Normal_Operation)
                         return eKeywords.Arbitration;
                 }
                 #endregion 
@@ -562,10 +562,10 @@ namespace ProtocolCoreModule.Model
                 // the first master's mode is checked.
                 NodeStructure[] deviceInfo = SPMIHostInterface.GetDeviceList(eNodeType.Master);
 
-                if (deviceInfo.Length != 0 && deviceInfo[0].MasterMode == eMasterMode.SPMI2_0)
+                if (deviceInfo.Length != 0 && deviceInfo[0].MasterMode == eMasterMode.Multiple)
                 {
                     // This replaces the shared field, not just the returned options. Once a
-                    // SPMI2_0 master is seen, Request stays out of the list for later
+                    // Multiple-mode master is seen, Request stays out of the list for later
                     // StructuralAnalysis matching and for GetSlaveTypeList until a new interpreter
                     // is built.
                     SlaveTypeList = Enum.GetValues(typeof(eSlaveType)).Cast<eSlaveType>().Where(x => x != eSlaveType.Interrrupt).Where(x => x != eSlaveType.Request).ToList();
@@ -605,7 +605,7 @@ namespace ProtocolCoreModule.Model
 
                 // CommandType is assigned only when the command was given by name in
                 // StructuralAnalysis, so these checks see nothing from a hex command code.
-                if (pointer.CommandType == eCMDTYPE.RD ||
+                if (pointer.CommandType == eCMDTYPE.REG_READ ||
                     pointer.CommandType == eCMDTYPE.EXT_REG_READ ||
                     pointer.CommandType == eCMDTYPE.EXT_REG_WRITE_LONG ||
                     pointer.CommandType == eCMDTYPE.EXT_REG_READ_LONG ||

@@ -40,7 +40,7 @@ namespace ProtocolCoreModule.Model
             interpreter.StructuralAnalysis(line, ref pointer);
 
             // Lines of any other script type return null and are left out of the result.
-            if (pointer.ScriptType == eScriptType.Energy)
+            if (pointer.ScriptType == eScriptType.Sys)
             {
                 return GetSystemInfo(pointer);
             }
@@ -197,7 +197,7 @@ namespace ProtocolCoreModule.Model
                     int.TryParse(pointer.RegAddress, System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.CurrentCulture, out register);
                     creator.RegAddress = register;
 
-                    if ((pointer.TransferType == eTransferType.WRITE) || (pointer.TransferType == eTransferType.AUTHENTICATE))
+                    if ((pointer.TransferType == eTransferType.Write) || (pointer.TransferType == eTransferType.AUTHENTICATE))
                     {
                         creator.DataWriteCount = GetWriteDataCount(pointer);                        
                         if (pointer.Data != null)
@@ -264,7 +264,7 @@ namespace ProtocolCoreModule.Model
             {
                 foreach (var node in master)
                 {
-                    if (node.DeviceType == eDeviceType.Slave && node.VoltLevel == eVoltageLevel.low_speed)
+                    if (node.DeviceType == eDeviceType.External && node.VoltLevel == eVoltageLevel.low_speed)
                     {
                         islowspeedslave = true;
                         break;
@@ -278,7 +278,7 @@ namespace ProtocolCoreModule.Model
                 {
                     foreach (var node in slave)
                     {
-                        if (node.DeviceType == eDeviceType.Slave && node.VoltLevel == eVoltageLevel.low_speed)
+                        if (node.DeviceType == eDeviceType.External && node.VoltLevel == eVoltageLevel.low_speed)
                         {
                             islowspeedslave = true;
                             break;

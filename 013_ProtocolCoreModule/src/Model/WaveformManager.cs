@@ -1,7 +1,4 @@
 using ProdigyCaptureTrayApplication;
-using ProtocolCoreModule.Helpers;
-using ProtocolCoreModule.invokeOp;
-using ProtocolCoreModule.Services;
 using ProtocolCoreModule.Structure;
 using System;
 using System.Collections.Concurrent;
@@ -235,9 +232,9 @@ namespace ProtocolCoreModule.Model
                         byte[] tbuffer = null;
                         // An entry whose file is not on disk is decoded from DatabytesList, the
                         // bytes still held in memory.
-                        if (files.Count() > 0 && bufferTofetch[k].fileNumber < files.Count() && File.Exists(SessionConfiguration.TraceFilePath + "\\" + files[bufferTofetch[k].fileNumber].ToString()))
+                        if (files.Count() > 0 && bufferTofetch[k].fileNumber < files.Count() && File.Exists(Path.Combine(SessionConfiguration.TraceFilePath, files[bufferTofetch[k].fileNumber].ToString())))
                         {
-                            tbuffer = File.ReadAllBytes(SessionConfiguration.TraceFilePath + "\\" + files[bufferTofetch[k].fileNumber].ToString());
+                            tbuffer = File.ReadAllBytes(Path.Combine(SessionConfiguration.TraceFilePath, files[bufferTofetch[k].fileNumber].ToString()));
                         }
                         else
                         {
@@ -378,7 +375,7 @@ namespace ProtocolCoreModule.Model
             Buffer.BlockCopy(DatabytesList.ToArray(), 0, writeByte, 0, writeByte.Length);
             // File names are numbered from 1. Afterwards fileIncrement moves on and offsetCounter
             // resets, so the next file's entries start from its first block.
-            string dataPath = $"{SessionConfiguration.TraceFilePath}\\{"sPMIdata"}{fileIncrement}.{"dat"}";
+            string dataPath = Path.Combine(SessionConfiguration.TraceFilePath, $"{"sPMIdata"}{fileIncrement}.{"dat"}");
             fileIncrement++;
             offsetCounter = 0;
             using (FileStream stream = File.Open(dataPath, FileMode.Create, FileAccess.Write))
@@ -415,7 +412,7 @@ namespace ProtocolCoreModule.Model
                     startMsb = prevMSB;
                     isStartoffset = false;
                     waveformBuffer = new List<DiscreteWaveForm>();
-                    byte[] SessionBuffer = File.ReadAllBytes(SessionConfiguration.TraceFilePath + "\\" + files[filecounter]?.ToString());
+                    byte[] SessionBuffer = File.ReadAllBytes(Path.Combine(SessionConfiguration.TraceFilePath, files[filecounter]?.ToString()));
                     _ = filecounter;
                     startMSBCounter = oCounter;
                     offsetCounter = 0;
@@ -679,12 +676,12 @@ namespace ProtocolCoreModule.Model
             isStartoffset = false;
             // A missing file gets one 200 ms wait. If it is still missing, ReadAllBytes throws to
             // the caller, since this method has no catch.
-            if (!File.Exists(SessionConfiguration.TraceFilePath + "\\dataSD" + filereceived.ToString() + ".dat"))
+            if (!File.Exists(Path.Combine(SessionConfiguration.TraceFilePath, "dataSD" + filereceived.ToString() + ".dat")))
             {
                 System.Threading.Thread.Sleep(200);
             }
             startMSBCounter = oCounter;
-            byte[] SessionBuffer = File.ReadAllBytes(SessionConfiguration.TraceFilePath + "\\dataSD" + filereceived.ToString() + ".dat");
+            byte[] SessionBuffer = File.ReadAllBytes(Path.Combine(SessionConfiguration.TraceFilePath, "dataSD" + filereceived.ToString() + ".dat"));
             // Stopping 4 short of the end keeps i + 3 in range. Here 0xFF words are skipped rather
             // than ending the scan, and the header at each 32768 boundary is stepped over as in
             // ReadFile.
