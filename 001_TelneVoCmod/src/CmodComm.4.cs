@@ -147,7 +147,8 @@ namespace TelneVo.Cmod
 
         /// <summary>
         /// Handles message lists that the fast paths in I2CTransfer do not. Each message goes out
-        /// on its own. Failure shows only as an exception, which is logged and returned as false.
+        /// on its own, and a read message receives its bytes in Buf. A message the library refuses
+        /// stops the sequence with false; an exception is logged and returned as false.
         /// </summary>
         private bool i2c_xfer(IEnumerable<I2CMsg> msgs)
         {
@@ -168,7 +169,10 @@ namespace TelneVo.Cmod
                         wBuf = new byte[0];
                         rBuf = new byte[msg.RdLen];
 
-                        CmodCommLib.I2CWriteReadStop(addr, wBuf, msg.RdLen, out rBuf);
+                        if (!CmodCommLib.I2CWriteReadStop(addr, wBuf, msg.RdLen, out rBuf))
+                            return false;
+
+                        msg.Buf = rBuf;
                     }
                     else // write
                     {
@@ -176,7 +180,8 @@ namespace TelneVo.Cmod
                         wBuf = msg.Buf;
                         rBuf = new byte[0];
 
-                        CmodCommLib.I2CWriteStop(addr, wBuf, msg.RdLen);
+                        if (!CmodCommLib.I2CWriteStop(addr, wBuf, msg.RdLen))
+                            return false;
                     }
 
                 }

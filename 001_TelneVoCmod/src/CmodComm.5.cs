@@ -62,7 +62,8 @@ namespace TelneVo.Cmod
             {
                 byte[] rBuf;
 
-                if (!CmodCommLib.I2CWriteReadStop(address, null, 0, out rBuf))
+                // No command byte: one byte is read from the device's current position.
+                if (!CmodCommLib.I2CWriteReadStop(address, null, 1, out rBuf))
                 {
                     rdata = 0;
                     return false;

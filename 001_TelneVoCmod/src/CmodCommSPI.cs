@@ -225,8 +225,8 @@ namespace TelneVo.Cmod
         public byte[] SPIReadBytes()
         {
             byte[] rbuf;
-            // Sends an empty write buffer; the result is whatever the library returns for it.
-            SPITransfer(new byte[] { }, out rbuf);
+            // One dummy byte clocks one byte in from the slave.
+            SPITransfer(new byte[] { 0xFF }, out rbuf);
             return rbuf;
         }
 

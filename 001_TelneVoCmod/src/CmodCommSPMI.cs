@@ -14,37 +14,49 @@ namespace TelneVo.Cmod
     public partial class CmodComm
     {
         /// <summary>
-        /// Handles message lists that the fast paths in SPMITransfer do not. Each message is sent
-        /// on its own. Failure shows only as an exception, which is logged and returned as false.
-        /// Unlike i2c_xfer, nothing closes the sequence.
+        /// Handles message lists that the fast paths in SPMITransfer do not. A one-byte write sets
+        /// the register address that later reads of the list start at (register 0 before any);
+        /// longer writes are sent as they are, and a read message receives its bytes in Buf. A
+        /// message the library refuses stops the sequence with false; an exception is logged and
+        /// returned as false. Unlike i2c_xfer, nothing closes the sequence.
         /// </summary>
         private bool spmi_xfer(IEnumerable<SPMIMsg> msgs)
         {
             // Implementation of SPMI over-writes this low level io.
             try
             {
+                byte[] regAddr = new byte[] { 0 };
+
                 for (int i = 0; i < msgs.Count(); ++i)
                 {
                     var msg = msgs.ElementAt(i);
                     int addr;
                     byte[] wBuf = null, rBuf = null;
 
+                    // SPMI slave addresses carry no R/W bit, so Addr8 goes out unchanged.
+                    addr = msg.Addr8;
+
                     if (msg.Rd)
                     {
-                        // Reads force bit 0 on and writes force it off, e.g. 0x40 reads as 0x41.
-                        addr = msg.Addr8 | 1;
-                        wBuf = new byte[0];
+                        wBuf = regAddr;
                         rBuf = new byte[msg.RdLen];
 
-                        CmodCommLib.SPMIExtendedRegisterRead((byte)addr, wBuf, msg.RdLen, out rBuf);
+                        if (!CmodCommLib.SPMIExtendedRegisterRead((byte)addr, wBuf, msg.RdLen, out rBuf))
+                            return false;
+
+                        msg.Buf = rBuf;
+                    }
+                    else if (msg.Buf.Length == 1) // register address only
+                    {
+                        regAddr = msg.Buf;
                     }
                     else // write
                     {
-                        addr = msg.Addr8 & ~1;
                         wBuf = msg.Buf;
                         rBuf = new byte[0];
 
-                        CmodCommLib.SPMIExtendedRegisterWrite((byte)addr, wBuf);
+                        if (!CmodCommLib.SPMIExtendedRegisterWrite((byte)addr, wBuf))
+                            return false;
                     }
 
                 }
@@ -82,7 +94,8 @@ namespace TelneVo.Cmod
 
                     if (msg.Rd)
                     {
-                        var wBuf = new byte[0];
+                        // A read with no register address given starts at register 0.
+                        var wBuf = new byte[] { 0 };
                         var rBuf = new byte[msg.RdLen];
 
                         // Addr8 is cast to byte and otherwise passed unchanged, so bits above 7

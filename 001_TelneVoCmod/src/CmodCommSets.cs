@@ -9,34 +9,6 @@ namespace TelneVo.Cmod
     using LogCenter = Library.LogCenter;
 
     #region Auxillary Classes and Enum Types
-    /// <summary>
-    /// Defined the SPI CS pin identifier. Right shifted by one for one more pelevant
-    /// command setting mapping.
-    /// </summary>
-    public enum SPICSPinID
-    {
-        /// <summary>
-        /// Values run opposite to pin order: bank 0 uses 7 minus the pin and bank 1 uses 15 minus
-        /// the pin. GPIO1Pin2 is 15 − 2 = 13.
-        /// </summary>
-        GPIO0Pin7 = 0, // K8 boned to GPIO Bank 0 pin 7 - [K8 = 0xFF]
-        GPIO0Pin6 = 1, // K7 boned to GPIO Bank 0 pin 6 - [K7 = 0xFE]
-        GPIO0Pin5 = 2, // K6 boned to GPIO Bank 0 pin 5 - [K6 = 0xFD]
-        GPIO0Pin4 = 3, // K5 boned to GPIO Bank 0 pin 4 - [K5 = 0xFC]
-        GPIO0Pin3 = 4, // K4 boned to GPIO Bank 0 pin 3 - [K4 = 0xFB]
-        GPIO0Pin2 = 5, // K3 boned to GPIO Bank 0 pin 2 - [K3 = 0xFA]
-        GPIO0Pin1 = 6, // K2 boned to GPIO Bank 0 pin 1 - [K2 = 0xF9]
-        GPIO0Pin0 = 7, // K1 boned to GPIO Bank 0 pin 0 - [K1 = 0xF8]
-        GPIO1Pin7 = 8, // K8PRIME boned to GPIO Bank 1 pin 7 - [K8PRIME = 0xEF]
-        GPIO1Pin6 = 9, // K7PRIME boned to GPIO Bank 1 pin 6 - [K7PRIME = 0xEE]
-        GPIO1Pin5 = 10, // K6PRIME boned to GPIO Bank 1 pin 5 - [K6PRIME = 0xED]
-        GPIO1Pin4 = 11, // K5PRIME boned to GPIO Bank 1 pin 4 - [K5PRIME = 0xEC]
-        GPIO1Pin3 = 12, // K4PRIME boned to GPIO Bank 1 pin 3 - [K4PRIME = 0xEB]
-        GPIO1Pin2 = 13, // K3PRIME boned to GPIO Bank 1 pin 2 - [K3PRIME = 0xEA]
-        GPIO1Pin1 = 14, // K2PRIME boned to GPIO Bank 1 pin 1 - [K2PRIME = 0xE9]
-        GPIO1Pin0 = 15, // K1PRIME boned to GPIO Bank 1 pin 0 - [K1PRIME = 0xE8]
-    }
-
     #endregion
 
     #region CmodComm Basic Information

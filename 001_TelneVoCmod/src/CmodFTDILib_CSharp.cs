@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using Maxim.SPI;
 using TelneVo.Library;
 
 namespace TelneVo.Cmod
@@ -194,12 +193,12 @@ namespace TelneVo.Cmod
         }
 
         /// <summary>
-        /// Maps the I2CSpeed index to a bus clock in Hz. For example, index 2 gives 400000, which
-        /// matches the default m_I2CSpeedHz. Only indexes 0 to 5 are valid, and index 0 yields 0
-        /// Hz.
+        /// Maps the I2CSpeed code (CmodComm's speed codes) to a bus clock in Hz. For example, code
+        /// 3 gives 400000, which matches the default m_I2CSpeedHz. Only codes 0 to 5 are valid, and
+        /// code 0 yields 0 Hz.
         /// </summary>
         private static readonly UInt32[] idTrans = { (UInt32)0, (UInt32)100000, (UInt32)200000, (UInt32)400000, (UInt32)800000, (UInt32)1000000 };
-        byte m_I2CSpeed = 2;
+        byte m_I2CSpeed = 3;
         public byte I2CSpeed
         {
             get
@@ -574,6 +573,7 @@ namespace TelneVo.Cmod
         // value specified before the restart condition.
         public bool I2CWriteReadStop(byte devAddr8, byte[] wBuf, int rLen, out byte[] rBuf)
         {
+            Firmware_OnCmodLogComment("[I2CWriteReadStop] devAddr: 0x" + devAddr8.ToString("X") + (wBuf != null && wBuf.Length > 0 ? ", Reg: 0x" + wBuf[0].ToString("X") : "") + ", Len: " + rLen);
             bool bReturn = false;
             rBuf = new byte[rLen];
             for (int retryCnt = 0; retryCnt < 5; retryCnt++) // 5 times
@@ -806,8 +806,13 @@ namespace TelneVo.Cmod
             Firmware_OnCmodLogComment(MyString.Format(strLogLineFormat, args));
         }
 
+        /// <summary>
+        /// Passes a data link log line on as LogUpdated while logging is enabled.
+        /// </summary>
         private void Firmware_OnCmodLogComment(string strLogLine)
         {
+            if (LogEnabled)
+                LogUpdated.SafeInvoke(this, new LogUpdatedEventArgs(strLogLine));
         }
     }
 }

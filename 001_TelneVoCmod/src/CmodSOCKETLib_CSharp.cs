@@ -112,7 +112,8 @@ namespace TelneVo.Cmod
             }
         }
 
-        private byte m_I2CSpeed = 2;
+        // Code 3 is 400 kHz (idTrans below), the default m_I2CSpeedHz.
+        private byte m_I2CSpeed = 3;
         public byte I2CSpeed 
         { 
             get
@@ -639,8 +640,13 @@ namespace TelneVo.Cmod
             Firmware_OnCmodLogComment(MyString.Format(strLogLineFormat, args));
         }
 
+        /// <summary>
+        /// Passes a data link log line on as LogUpdated while logging is enabled.
+        /// </summary>
         private void Firmware_OnCmodLogComment(string strLogLine)
         {
+            if (LogEnabled)
+                LogUpdated.SafeInvoke(this, new LogUpdatedEventArgs(strLogLine));
         }
     }
 }

@@ -1,0 +1,9 @@
+namespace TelneVo.Library;
+
+/// <summary>
+/// Something known by a name.
+/// </summary>
+public interface INameable
+{
+    string Name { get; }
+}
