@@ -1060,7 +1060,7 @@ namespace TelneVo.Data {
             /// </summary>
             public bool IsValueDirty { get { return (this.BufferXOR & this.Bits.Visible().BitMask()) != 0; } }
             public Tap ValueChangedEventTap { get { return this.BufferChangedEventTap; } }
-            public override bool Secret { get { return this.Attrs[AttrKeys.Invisible].IsMeaningful(); } }
+            public override bool Secret { get { return SyntaxTool.StringToBool(this.Attrs[AttrKeys.Invisible], false); } }
             #endregion
             #region Indexer
             public Bit this[int bitPosition]
@@ -1222,9 +1222,9 @@ namespace TelneVo.Data {
             public override bool Resetable
             {
                 get {
-                    // All three are needed: writable, a parsable RESETVALUE and a meaningful
-                    // RESETABLE attribute.
-                    return (this.Writeable) && (this.ResetValue != null) && (this.Attrs[AttrKeys.Resetable].IsMeaningful());
+                    // All three are needed: writable, a parsable RESETVALUE and a RESETABLE
+                    // attribute that reads as true.
+                    return (this.Writeable) && (this.ResetValue != null) && SyntaxTool.StringToBool(this.Attrs[AttrKeys.Resetable], false);
                 }
             }
             public override int? ResetValue
@@ -1367,7 +1367,7 @@ namespace TelneVo.Data {
                 return MyString.New(this.Register.Slave.Name, "/", this.Register.ID, "/", this.ID).GetHashCode();
             }
             #region IDescriptable
-            public override string Description { get; set; }
+            public override string Description { get { return this.Attrs[AttrKeys.Description]; } set { this.Attrs.SetValue(AttrKeys.Description, value); } }
             public override string LongDescription { get { return this.Attrs[AttrKeys.Tip]; } set { this.Attrs.SetValue(AttrKeys.Tip, value); } }
             #endregion
             #region Register - Members - IDeviceElement<Register, Bit>
@@ -1691,11 +1691,12 @@ namespace TelneVo.Data {
                 }
                 LogCenter.DebugLine(tag, "Bits/RegisterAddress = " + this.RegisterAddressBitWidth);
 
+                // Words per register, one when it is unset.
                 if (slaveDesc.RegDataWord.IsMeaningful()) {
                     this.RegisterDataWordLength = slaveDesc.RegDataWord.ConvertSigned();
                 }
                 else {
-                    this.RegisterDataWordLength = 8;
+                    this.RegisterDataWordLength = 1;
                 }
                 LogCenter.DebugLine(tag, "Words/RegisterData = " + this.RegisterDataWordLength);
 
