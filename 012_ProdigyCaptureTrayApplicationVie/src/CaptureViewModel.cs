@@ -107,7 +107,7 @@ namespace ProdigyCaptureTrayApplication.ViewModel
             {
                 if (suspendState == false)
                 {
-                    callback.SendCallbackMessage(filenumber);
+                    callback?.SendCallbackMessage(filenumber);
                 }
             }
             catch (Exception ex)
@@ -120,7 +120,7 @@ namespace ProdigyCaptureTrayApplication.ViewModel
         {
             try
             {
-                callback.SendCallbackDataBytes(_bytes);
+                callback?.SendCallbackDataBytes(_bytes);
             }
             catch(Exception ex)
             { 
@@ -588,7 +588,7 @@ namespace ProdigyCaptureTrayApplication.ViewModel
 
         internal void StopCapture()
         {
-            IsCapturing = true;
+            IsCapturing = false;
             StopFinal();
         }
         internal void StopCapture(CaptureState state)
@@ -621,8 +621,8 @@ namespace ProdigyCaptureTrayApplication.ViewModel
             devicelist[deviceType].Write(settings.StopPacket);
 
             IsCapturing = false;
-            captureToFile.Stop();
             devicelist[deviceType].StopCapture();
+            captureToFile.Stop();
             NotifyMessage("Capture Stopped", "");
         }
        

@@ -17,7 +17,8 @@ namespace ProdigyCaptureTrayApplication.ViewModel
         SettingsViewModel settings;
         CaptureViewModel capture;
         bool showTranferWindow = false;
-        String appPath = "C:\\Example_Vendor\\Tray_App\\AppData";
+        // PRODIGY_TRAY_APPDATA names another folder for the configuration file.
+        String appPath = Environment.GetEnvironmentVariable("PRODIGY_TRAY_APPDATA") ?? "C:\\Example_Vendor\\Tray_App\\AppData";
         public ProdigyCaptureTrayViewModel()
         {
             settings = new SettingsViewModel();
@@ -190,10 +191,13 @@ namespace ProdigyCaptureTrayApplication.ViewModel
             }
         }
 
-        void SaveConfiguration()
+        /// <summary>
+        /// Writes the settings to Configuration.xml in appPath, which LoadConfiguration reads at start.
+        /// </summary>
+        internal void SaveConfiguration()
         {
             String configFile = Path.Combine(appPath, "Configuration.xml");
-            if (File.Exists(configFile) == true)
+            Directory.CreateDirectory(appPath);
             {
                 var serializer = new XmlSerializer(typeof(SettingsViewModel));
                 TextWriter writer = new StreamWriter(configFile);

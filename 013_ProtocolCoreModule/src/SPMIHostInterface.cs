@@ -63,7 +63,7 @@ namespace ProtocolCoreModule
 
         #region Helper Methods
         /// <summary>
-        /// Asks the module for the live link state and records it in currentState. It does not set
+        /// Asks the module for the live link state and records it in currentState. The module sets
         /// ConnectionStatus, which is what the other methods check.
         /// </summary>
         public static eResponseFlag EstablishConnection()

@@ -18,7 +18,7 @@ namespace ProtocolCoreModule.Tests;
 /// </summary>
 public class ProtocolCoreModuleTests
 {
-    const string MasterScript = "{\nScript:Bus Command:EXT_REG_WRITE Slave:5 ByteCount:1 Register:42 Data:A5-3C\n"
+    internal const string MasterScript = "{\nScript:Bus Command:EXT_REG_WRITE Slave:5 ByteCount:1 Register:42 Data:A5-3C\n"
         + "Script:Bus Command:EXT_REG_WRITE Slave:5 Bogus:1\nScript:Bus Slave:5 Slave:6\n}";
 
     static string NewFolder()
@@ -33,7 +33,7 @@ public class ProtocolCoreModuleTests
     /// A5 3C) and one to slave 3 whose data byte 0x55 has a bad parity bit. Clock is channel 11,
     /// data channel 10, a 10 MHz clock.
     /// </summary>
-    static string CaptureFolder()
+    internal static string CaptureFolder()
     {
         var samples = new List<(int tick, int clk, int data)>();
         int t = 100;
@@ -79,7 +79,7 @@ public class ProtocolCoreModuleTests
         return dir;
     }
 
-    static void CheckFrames(SPMIFrame[] frames)
+    internal static void CheckFrames(SPMIFrame[] frames)
     {
         Assert.Equal(2, frames.Length);
         var good = frames[0];
@@ -184,12 +184,17 @@ public class ProtocolCoreModuleTests
     public void ComInterfaceReachesTheSameResults()
     {
         var com = new SPMICOMInterface();
+        Environment.SetEnvironmentVariable("LIBUSBDOTNET_ANALYSER", "absent");
         Assert.Equal(eResponseFlag.Connection_Fail, com.EstablishConnection());
+        Environment.SetEnvironmentVariable("LIBUSBDOTNET_ANALYSER", null);
         Assert.Equal(eResponseFlag.Success, com.ReadTraceFile(CaptureFolder()));
         CheckFrames(SPMIHostInterface.GetAllResults());
         var report = Path.Combine(NewFolder(), "com.csv");
         Assert.Equal(eResponseFlag.Success, com.GenerateReport(report));
         Assert.Equal(3, File.ReadAllLines(report).Length);
         Assert.Equal(eResponseFlag.File_Not_Exist, com.ReadTraceFile(Path.Combine(NewFolder(), "none")));
+        // Disposing (or collecting) a wrapper disposes the shared host, so it is done here once.
+        com.Dispose();
+        GC.SuppressFinalize(com);
     }
 }

@@ -676,12 +676,12 @@ namespace ProtocolCoreModule.Model
             isStartoffset = false;
             // A missing file gets one 200 ms wait. If it is still missing, ReadAllBytes throws to
             // the caller, since this method has no catch.
-            if (!File.Exists(Path.Combine(SessionConfiguration.TraceFilePath, "dataSD" + filereceived.ToString() + ".dat")))
+            if (!File.Exists(Path.Combine(SessionConfiguration.TraceFilePath, "sPMIdata" + filereceived.ToString() + ".dat")))
             {
                 System.Threading.Thread.Sleep(200);
             }
             startMSBCounter = oCounter;
-            byte[] SessionBuffer = File.ReadAllBytes(Path.Combine(SessionConfiguration.TraceFilePath, "dataSD" + filereceived.ToString() + ".dat"));
+            byte[] SessionBuffer = File.ReadAllBytes(Path.Combine(SessionConfiguration.TraceFilePath, "sPMIdata" + filereceived.ToString() + ".dat"));
             // Stopping 4 short of the end keeps i + 3 in range. Here 0xFF words are skipped rather
             // than ending the scan, and the header at each 32768 boundary is stepped over as in
             // ReadFile.
@@ -780,7 +780,7 @@ namespace ProtocolCoreModule.Model
                 result.Status = "Received:" + waveformBuffer.Count().ToString();
                 result.LastRecordTime = waveformBuffer.Last().TimeStamp;
                 // Offsets come straight from the file scan, so they are already file offsets.
-                // fileNumber is filereceived - 1 (dataSD3.dat gives 2), an index into ReadFile's
+                // fileNumber is filereceived - 1 (sPMIdata3.dat gives 2), an index into ReadFile's
                 // last-write order. A first sample at time zero is passed over for the entry's
                 // start time.
                 _TraceDictionary.Add(new TraceFileInfo
