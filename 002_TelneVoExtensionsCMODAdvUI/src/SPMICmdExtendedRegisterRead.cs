@@ -1,6 +1,5 @@
 using TelneVo.Setup;
 using System.Windows.Forms;
-using Library;
 
 namespace TelneVo.Extensions.CMODAdvUI
 {

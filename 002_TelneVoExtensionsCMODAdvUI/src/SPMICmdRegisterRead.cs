@@ -1,5 +1,4 @@
 using TelneVo.Setup;
-using Library;
 
 namespace TelneVo.Extensions.CMODAdvUI
 {

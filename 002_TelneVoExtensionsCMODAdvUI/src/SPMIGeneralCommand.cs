@@ -58,7 +58,8 @@ namespace TelneVo.Extensions.CMODAdvUI {
                 case "cmd":
                     return SyntaxTool.ByteArrayToString(Command);
                 case "data8":
-                    return SyntaxTool.HexStringPrefixed0x(TxData[0]);
+                    // An empty or unreadable Tx data field leaves no byte to show.
+                    return TxData.NullOrEmpty() ? "" : SyntaxTool.HexStringPrefixed0x(TxData[0]);
                 case "data8...":
                     return SyntaxTool.ByteArrayToString(TxData);
                 default:

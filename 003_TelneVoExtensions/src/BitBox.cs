@@ -6,7 +6,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Windows.Forms;
 using TelneVo.Data;
-using TelneVo.Data.ProgramData;
+using static TelneVo.Data.ProgramData;
 using TelneVo.Library;
 using TelneVo.Library.GUI;
 using TelneVo.Resources;
@@ -232,6 +232,16 @@ namespace TelneVo.Extensions
         public IEnumerable<Bit> Bits { get { return this.BitTuples.CollectBits(); } }
 
         public bool Secret { get { return this.Property.Invisible; } }
+
+        /// <summary>
+        /// The access rights of all its bits together.
+        /// </summary>
+        AccessType IAccessRightCapable.AccessTypes { get { return this.Bits.Aggregate(AccessType.NotSet, (_types, _bit) => _types | _bit.AccessTypes); } }
+
+        /// <summary>
+        /// A box of several bits has no single reset value.
+        /// </summary>
+        int? IResetable.ResetValue { get { return null; } }
 
         #endregion Properties
 

@@ -6,7 +6,7 @@ using System.Threading;
 using TelneVo.Library;
 using TelneVo.Library.GUI;
 using TelneVo.Data;
-using TelneVo.Data.ProgramData;
+using static TelneVo.Data.ProgramData;
 
 namespace TelneVo.Extensions
 {

@@ -12,7 +12,7 @@ namespace TelneVo.Extensions
     /// Header row with Read, Write and Reset buttons, plus an auto-read group holding an interval
     /// box and the R/C option.
     /// </summary>
-    internal class BitBoxPageHeader : UIBoxPageHeader
+    internal partial class BitBoxPageHeader : UIBoxPageHeader
     {
         protected override void Dispose(bool disposing)
         {

@@ -22,7 +22,7 @@ namespace TelneVo.Extensions
         /// STATUS_REG but not STATUS_REGS. The patterns must stay mutually exclusive, because the
         /// SingleOrDefault lookup throws on two matches, outside the try block.
         /// </summary>
-        private static readonly Tuple<Type, string>[] BitBoxInfos = new Tuple<Type, string>[]
+        protected static readonly Tuple<Type, string>[] BitBoxInfos = new Tuple<Type, string>[]
         {
             new Tuple<Type, string>(typeof(EmptyBitBox), "^EMPTY_BIT(_\\d+)?$"),
             new Tuple<Type, string>(typeof(VersionBitBox), "^VERSION_BIT(_\\d+)?$"),

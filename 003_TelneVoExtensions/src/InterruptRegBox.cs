@@ -1,8 +1,5 @@
-using TelneVo.Command;
 using TelneVo.Data;
 using TelneVo.Library;
-using TelneVo.Resource;
-using TelneVo.UI;
 using System;
 using System.Collections.Generic;
 

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 
 using TelneVo.Data;
-using TelneVo.Data.ProgramData;
+using static TelneVo.Data.ProgramData;
 using TelneVo.Library;
 using TelneVo.Library.GUI;
 using ADIButton = global::LookAndFeel.ADIButton;
@@ -13,64 +13,12 @@ namespace TelneVo.Extensions
 {
   public abstract class InterruptTypeBitBox : BitBox
   {
-    /// <summary>
-    /// Groups the interrupt, mask and clear bits of one flag with the values compared against or
-    /// written to each.
-    /// </summary>
-    protected class IntBitTuple : BitTuple
-    {
-      protected override Bit HeadBit => IntBit;
-     
-      //---------------
-
-      public Bit IntBit  => Bits.ElementAtOrDefault(0);
-      public Bit MaskBit => Bits.ElementAtOrDefault(1);
-      public Bit ClrBit  => Bits.ElementAtOrDefault(2);
-
-      public int IntVal  { get; private set; }
-      public int MaskVal { get; private set; }
-      public int ClrVal  { get; private set; }
-
-      //---
-
-      public string IntBitName  => IntBit  == null ? null : IntBit.Name;
-      public string IntBitDesc  => IntBit  == null ? null : IntBit.Description;
-
-      public string MaskBitName => MaskBit == null ? null : MaskBit.Name;
-      public string MaskBitDesc => MaskBit == null ? null : MaskBit.Description;
-
-      public string ClrBitName  => ClrBit  == null ? null : ClrBit.Name;
-      public string ClrBitDesc  => ClrBit  == null ? null : ClrBit.Description;
-
-      //---------------
-
-      public IntBitTuple (string displayName, Bit intBit, Bit maskBit, Bit clrBit, int intVal = 1, int maskVal = 1, int clrVal = 1)
-        : base (displayName, null, interruptBitSet(intBit, maskBit, clrBit).ToArray())
-      {
-        IntVal = intVal; MaskVal = maskVal; ClrVal = clrVal;
-      }
-
-      //---------------
-
-      private static IEnumerable<Bit> interruptBitSet (Bit intBit, Bit maskBit, Bit clrBit)
-      {
-        if (intBit != null)
-          yield return intBit;
-
-        if (maskBit != null)
-          yield return maskBit;
-
-        if (clrBit != null)
-          yield return clrBit;
-      }
-    }
-
     //---------------
 
     private InterruptBitControl[] m_BitControls;
     private ADIButton m_ButtonMaskAll   = new ADIButton ();
     private ADIButton m_ButtonUnmaskAll = new ADIButton ();
-    private List<IntBitTuple> m_IntBitTuples = new List<IntBitTuple>();
+    private List<InterruptBitTuple> m_IntBitTuples = new List<InterruptBitTuple>();
 
     //---------------
 
@@ -122,7 +70,7 @@ namespace TelneVo.Extensions
     {
       foreach (var bitControl in m_BitControls)
       {
-        var intBitTuple = (IntBitTuple) bitControl.Bit;
+        var intBitTuple = (InterruptBitTuple) bitControl.Bit;
 
         // Only the interrupt and mask bits count toward the override and dirty marks; the clear
         // bit does not.
@@ -179,13 +127,16 @@ namespace TelneVo.Extensions
 
     protected BitTuple ConnectBits (string displayName, Bit intBit, Bit maskBit, Bit clrBit, int intVal = 1, int maskVal = 1, int clrVal = 1)
     {
-      var bitTuple = new IntBitTuple (displayName, intBit, maskBit, clrBit, intVal, maskVal, clrVal);
+      // 004's InterruptBitTuple keeps a missing bit as null in its position, so the clear bit is
+      // never taken for the mask.
+      var bitTuple = new InterruptBitTuple (displayName, intBit, maskBit, clrBit, intVal, maskVal, clrVal);
 
       // The tuple must be recorded here. InstallBitsPanel builds controls only from
-      // m_IntBitTuples, and each control's Bit is later cast back to IntBitTuple.
+      // m_IntBitTuples, and each control's Bit is later cast back to InterruptBitTuple.
       m_IntBitTuples.Add (bitTuple);
 
-      return base.ConnectBits (bitTuple.Bits);
+      // The box's own operations work on the bits that exist.
+      return base.ConnectBits (bitTuple.Bits.Where (_bit => _bit != null));
     }
 
     //---
@@ -255,7 +206,7 @@ namespace TelneVo.Extensions
 
     //---------------
 
-    private InterruptBitControl createBitControl (IntBitTuple intBitTuple)
+    private InterruptBitControl createBitControl (InterruptBitTuple intBitTuple)
     {
       var bitControl = new InterruptBitControl (intBitTuple);
 
@@ -278,7 +229,7 @@ namespace TelneVo.Extensions
 
     private void clearInt (InterruptBitControl bitControl)
     {
-      var intBitTuple = (IntBitTuple) bitControl.Bit;
+      var intBitTuple = (InterruptBitTuple) bitControl.Bit;
 
       // A flag without a clear bit, or with a read-only one, is left alone silently.
       if (intBitTuple.ClrBit == null)
@@ -297,7 +248,7 @@ namespace TelneVo.Extensions
 
     private void maskInt (InterruptBitControl bitControl, bool mask)
     {
-      var intBitTuple = (IntBitTuple) bitControl.Bit;
+      var intBitTuple = (InterruptBitTuple) bitControl.Bit;
 
       if (intBitTuple.MaskBit == null)
         return;

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 
 using TelneVo.Data;
 using TelneVo.Library;
+using TelneVo.Library.GUI;
 using TelneVo.Resources;
 using static TelneVo.Data.ProgramData;
 

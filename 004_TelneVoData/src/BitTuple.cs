@@ -39,6 +39,13 @@ public class BitTuple
     public virtual int? ResetValue { get { return m_Bits.First().ResetValue; } }
     public virtual AttrCollection Attrs { get { return m_Bits.First().Attrs; } }
 
+    /// <summary>Whether a box reads the bits last to first.</summary>
+    public bool ReverseReading { get; set; }
+    /// <summary>Whether a box writes the bits last to first.</summary>
+    public bool ReverseWriting { get; set; }
+    /// <summary>Whether a box resets the bits last to first.</summary>
+    public bool ReverseResetting { get; set; }
+
     public BitTuple(string displayName, IEnumerable<ValueDescriptor> valueDescriptors, params Bit[] bits)
     {
         DisplayName = displayName;

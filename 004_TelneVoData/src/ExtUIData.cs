@@ -9,8 +9,10 @@ namespace TelneVo.Data;
 /// <summary>
 /// The settings of one extension client, from an "EXTUI@id" table of KEY and VALUE rows. ID,
 /// NAME, VERSION, SLAVE, NVSLAVE and INVISIBLE describe the client; the other rows are its items.
+/// Enumerated, each row is a section: its key with the items its bracketed value holds, e.g.
+/// "STATUS_BIT_1" with "[PROP=[NAME=Status, TAB=Main], [STATUS.POR]]".
 /// </summary>
-public class ExtUIData : INameable, IHideable
+public class ExtUIData : INameable, IHideable, IEnumerable<KeyValuePair<string, List<ExtUIDataItem>>>
 {
     public const string KeyColumn = "KEY";
     public const string ValueColumn = "VALUE";
@@ -48,6 +50,13 @@ public class ExtUIData : INameable, IHideable
         var item = this[key];
         return (item == null) ? null : item.Value;
     }
+
+    public IEnumerator<KeyValuePair<string, List<ExtUIDataItem>>> GetEnumerator()
+    {
+        return m_Items.Select(_item => new KeyValuePair<string, List<ExtUIDataItem>>(_item.Key, _item.Children.ToList())).GetEnumerator();
+    }
+
+    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
 
     private static Slave lookupSlave(string hint)
     {

@@ -9,6 +9,49 @@ namespace TelneVo.Data
 {
     public static class ExtUIDataExtension
     {
+        /// <summary>The items given with a name ("K=V").</summary>
+        public static IEnumerable<ExtUIDataItem> Named(this IEnumerable<ExtUIDataItem> items)
+        {
+            return items.Where(_item => _item.IsNamed);
+        }
+        /// <summary>The items given without a name, known by position only.</summary>
+        public static IEnumerable<ExtUIDataItem> NoNamed(this IEnumerable<ExtUIDataItem> items)
+        {
+            return items.Where(_item => !_item.IsNamed);
+        }
+        /// <summary>The items named name, without regard to case.</summary>
+        public static IEnumerable<ExtUIDataItem> Named(this IEnumerable<ExtUIDataItem> items, string name)
+        {
+            return items.Named().Where(_item => _item.Name.InsensitivelyEquals(name));
+        }
+        /// <summary>The value of the child named name; fallback when there is no such child.</summary>
+        public static string ValueOrDefaultOfChild(this ExtUIDataItem item, string name, string fallback)
+        {
+            var child = item[name];
+            return (child == null) ? fallback : child.Value;
+        }
+        /// <summary>The value of the child named name as a number; fallback when there is no such child.</summary>
+        public static int Int32ValueOrDefaultOfChild(this ExtUIDataItem item, string name, int fallback)
+        {
+            var child = item[name];
+            return (child == null) ? fallback : child.Int32Value;
+        }
+        /// <summary>The item's children; none when item is null.</summary>
+        public static IEnumerable<ExtUIDataItem> ChildrenOrEmpty(this ExtUIDataItem item)
+        {
+            return (item == null) ? Enumerable.Empty<ExtUIDataItem>() : item.Children;
+        }
+        /// <summary>The one item named name, without regard to case; null when none is.</summary>
+        public static ExtUIDataItem NamedSingle(this IEnumerable<ExtUIDataItem> items, string name)
+        {
+            return items.Named().SingleOrDefault(_item => _item.Name.InsensitivelyEquals(name));
+        }
+        /// <summary>The ext-UI data of a search result, without their IDs.</summary>
+        public static IEnumerable<ExtUIData> Values(this IEnumerable<KeyValuePair<string, ExtUIData>> pairs)
+        {
+            return pairs.Select(_pair => _pair.Value);
+        }
+
         public static Bit ValueToBit(this ExtUIDataItem item)
         {
             // SingleOrDefault gives null when no bit parses, and throws when the value lists

@@ -17,10 +17,20 @@ public class ExtUIDataItem : INameable, IHasChildren<ExtUIDataItem>
     public string Key { get; private set; }
     public string Name { get { return Key; } }
     public string Value { get; private set; }
+    /// <summary>
+    /// False for a child given without "K=", whose key is only its position.
+    /// </summary>
+    public bool IsNamed { get; private set; } = true;
 
     public IEnumerable<ExtUIDataItem> Children { get { return m_Children; } }
     public int NumberOfChildren { get { return m_Children.Length; } }
     public ExtUIDataItem this[int index] { get { return m_Children.ElementAtOrDefault(index); } }
+    /// <summary>The child named name, without regard to case; null when there is none.</summary>
+    public ExtUIDataItem this[string name] { get { return m_Children.FirstOrDefault(_child => _child.IsNamed && _child.Key.InsensitivelyEquals(name)); } }
+    /// <summary>The value as a number, e.g. "0x40" or "-3".</summary>
+    public int Int32Value { get { return Value.ConvertSigned(); } }
+    /// <summary>The value as a number; null when it is not one.</summary>
+    public int? NullableInt32Value { get { return Value.TryConvertSigned(out int value) ? value : (int?)null; } }
 
     public ExtUIDataItem(ExtUIData site, string key, string value)
     {
@@ -40,6 +50,6 @@ public class ExtUIDataItem : INameable, IHasChildren<ExtUIDataItem>
         var equal = text.IndexOf('=');
         if (equal > 0 && !text.BetweenArraySymbols())
             return new ExtUIDataItem(Site, text.Substring(0, equal).Trim(), text.Substring(equal + 1));
-        return new ExtUIDataItem(Site, index.ToString(), text);
+        return new ExtUIDataItem(Site, index.ToString(), text) { IsNamed = false };
     }
 }

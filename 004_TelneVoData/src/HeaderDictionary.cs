@@ -42,6 +42,8 @@ public class HeaderDictionary : StringKeyValuePairCollection<string>
     public string DataVersion { get { return this[HeaderKeys.DataVersion]; } }
     public string ChipIDReference { get { return this[HeaderKeys.ChipID]; } }
     public string ChipRevisionReference { get { return this[HeaderKeys.ChipRevision]; } }
+    /// <summary>The release the data file describes: product and data version, e.g. "TVX1000 1.0".</summary>
+    public string GardaRel { get { return (MaximProductName + " " + DataVersion).Trim(); } }
 
     /// <summary>
     /// Replaces what is held with the rows of header; a null table leaves the header empty.

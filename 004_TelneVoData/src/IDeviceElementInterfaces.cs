@@ -140,7 +140,7 @@ public interface IDeviceElement : IIdentifiable, INameable, ITipTextable, IHidea
     string Description { get; }
 }
 
-public interface IRegisterOrBit : IDeviceElement, IBitwiseOperable, IDeviceAccessable
+public interface IRegisterOrBit : IDeviceElement, IBitwiseOperable, IDeviceAccessable, IResetable
 {
 }
 

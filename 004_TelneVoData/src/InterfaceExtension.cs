@@ -19,6 +19,9 @@ public static class InterfaceExtension
     {
         return elements.SingleOrDefault(_element => _element.Name.InsensitivelyEquals(name));
     }
+    public static IEnumerable<string> Names<T>(this IEnumerable<T> elements) where T : INameable
+        => elements.Select(_element => _element.Name);
+
     public static bool HasName(this INameable element)
     {
         return element.Name.IsMeaningful();
@@ -27,6 +30,11 @@ public static class InterfaceExtension
     public static IEnumerable<T> Visible<T>(this IEnumerable<T> elements) where T : IHideable
     {
         return elements.Where(_element => !_element.Secret);
+    }
+    /// <summary>The elements shown to every user: the same as Visible().</summary>
+    public static IEnumerable<T> Public<T>(this IEnumerable<T> elements) where T : IHideable
+    {
+        return elements.Visible();
     }
     public static bool HasChildren(this IHasChildren element)
     {

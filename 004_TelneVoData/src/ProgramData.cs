@@ -352,6 +352,8 @@ namespace TelneVo.Data {
         {
             // Creating Current therefore also initialises CmodTransfer.
             CmodTransfer.Initialize();
+            // "[BIT.EXPR@SLAVE]" in inline functions stands for the bit's present value.
+            InlineFunction.ReferenceResolver = _reference => ParseBitExpression(_reference).IntValue;
         }
 
         public void Initialize(DataTable header)

@@ -6,6 +6,48 @@ namespace TelneVo.Data
 {
     public static class ProgramDataBitExtension
     {
+        /// <summary>
+        /// The name its value descriptor gives the bit's present value, e.g. "Reset"; null when the
+        /// value has no name. Without nameOnly the hex value leads, e.g. "0x1 = Reset".
+        /// </summary>
+        public static string DecodedBitValueToHumanValueString(this ProgramData.Bit bit, bool nameOnly)
+        {
+            var name = bit.ValueDescriptor == null ? null : bit.ValueDescriptor.NameOf(bit.IntValue);
+            // A formula bit is named by its value in units, e.g. "3.750 mV".
+            var humanValue = bit.DecodedBitValueToHumanValue();
+            if (name == null && humanValue.HasValue)
+                name = (humanValue.Value.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture) + " " + bit.ValueFormulaUnit()).Trim();
+            if (nameOnly || name == null) return name;
+            return IBitwiseOperableExtension.GetBitValueHexString(bit, bit.IntValue) + " = " + name;
+        }
+
+        /// <summary>
+        /// The bit's value in units by its value descriptor's formula (a SIGNBIT bit counts as
+        /// signed); null when it has no formula.
+        /// </summary>
+        public static double? DecodedBitValueToHumanValue(this ProgramData.Bit bit)
+        {
+            if (bit.ValueDescriptor == null || !bit.ValueDescriptor.HasFormula) return null;
+            var value = bit.IntValue & bit.BitMask();
+            if (bit.HasSignBit && bit.BitLength < 32 && (value & (1 << (bit.BitLength - 1))) != 0)
+                value -= 1 << bit.BitLength;
+            return bit.ValueDescriptor.Evaluate(value);
+        }
+
+        /// <summary>
+        /// The unit of the bit's value formula; empty when there is none.
+        /// </summary>
+        public static string ValueFormulaUnit(this ProgramData.Bit bit)
+            => (bit.ValueDescriptor == null) ? "" : bit.ValueDescriptor.FormulaUnit;
+
+        public static bool ValueDescriptionAvailable(this ProgramData.Bit bit)
+            => bit.ValueDescriptor != null;
+
+        public static void RemoveValueChangedListener(this IEnumerable<ProgramData.Bit> bits, System.EventHandler handler)
+        {
+            bits.Registers().ForEach(_register => _register.ValueChanged -= handler);
+        }
+
         #region ValueDirty
         public static void SetValueDirty(this IEnumerable<ProgramData.Bit> bits, bool dirty)
         {

@@ -56,6 +56,11 @@ public static class ProgramDataDeviceElementExtension
     {
         return bits.Select(_bit => _bit.Register).Distinct();
     }
+    /// <summary>The bits of the registers, register by register.</summary>
+    public static IEnumerable<Bit> Bits(this IEnumerable<Register> registers)
+    {
+        return registers.SelectMany(_register => _register.Bits);
+    }
     public static IEnumerable<Bit> ChildrenOf(this IEnumerable<Bit> bits, Register register)
     {
         return bits.Where(_bit => _bit.Register == register);
@@ -71,6 +76,48 @@ public static class ProgramDataDeviceElementExtension
     public static IEnumerable<Bit> Resetable(this IEnumerable<Bit> bits)
     {
         return bits.Where(_bit => _bit.Resetable);
+    }
+    public static IEnumerable<Bit> ReadBurstable(this IEnumerable<Bit> bits)
+    {
+        return bits.Where(_bit => _bit.ReadBurstable);
+    }
+    public static IEnumerable<Bit> WriteBurstable(this IEnumerable<Bit> bits)
+    {
+        return bits.Where(_bit => _bit.WriteBurstable);
+    }
+    public static IEnumerable<Bit> Clearable(this IEnumerable<Bit> bits)
+    {
+        return bits.Where(_bit => _bit.Clearable);
+    }
+    /// <summary>The bits a read clears: readable and clearable ("RC").</summary>
+    public static IEnumerable<Bit> ClearOnRead(this IEnumerable<Bit> bits)
+    {
+        return bits.Where(_bit => _bit.Readable && _bit.Clearable);
+    }
+    /// <summary>Sets or drops the user override of every bit.</summary>
+    public static void SetValueOvr(this IEnumerable<Bit> bits, bool ovr)
+    {
+        bits.ForEach(_bit => _bit.IsValueOvr = ovr);
+    }
+    /// <summary>Adds handler to the value-changed event of each register of the bits, once per register.</summary>
+    public static void AddValueChangedListener(this IEnumerable<Bit> bits, EventHandler handler)
+    {
+        bits.Registers().ForEach(_register => _register.ValueChanged += handler);
+    }
+    /// <summary>The bits of all tuples, each once, in the order first met; missing (null) bits are left out.</summary>
+    public static IEnumerable<Bit> CollectBits(this IEnumerable<BitTuple> bitTuples)
+    {
+        return bitTuples.SelectMany(_bitTuple => _bitTuple.Bits).Where(_bit => _bit != null).Distinct();
+    }
+    /// <summary>The bits of all holders, each once, in the order first met.</summary>
+    public static IEnumerable<Bit> CollectBits<T>(this IEnumerable<T> holders) where T : IHasBitCollection
+    {
+        return holders.SelectMany(_holder => _holder.Bits).Distinct();
+    }
+    /// <summary>True when every register's buffer was read or written since the present connection.</summary>
+    public static bool AllChangedAfterConnection(this IEnumerable<Register> registers)
+    {
+        return registers.All(_register => _register.IsBufferWrittenAfterConnection);
     }
 
     /// <summary>

@@ -34,6 +34,16 @@ public static class ProgramDataRegisterExtension
         return registers.OrderBy(_register => _register.Address);
     }
 
+    /// <summary>The registers' block names, each once, in the order first met.</summary>
+    public static IEnumerable<string> Blocks(this IEnumerable<Register> registers)
+    {
+        return registers.Select(_register => _register.Block).Distinct();
+    }
+    public static IEnumerable<Register> BlockMember(this IEnumerable<Register> registers, string block)
+    {
+        return registers.Where(_register => _register.Block == block);
+    }
+
     /// <summary>Marks every bit dirty (to be read or written), or none.</summary>
     public static void SetValueDirty(this IEnumerable<Register> registers, bool dirty)
     {
@@ -128,5 +138,31 @@ public static class ProgramDataRegisterExtension
         {
             CallbackIOProgress(progressCallback, 100);
         }
+    }
+
+    /// <summary>Reads the registers from the device, in bursts of sequential registers.</summary>
+    public static void BurstReadDev(this IEnumerable<Register> registers, IOProgressCallbackType progressCallback = null)
+    {
+        registers.Bits().BurstReadDev(progressCallback);
+    }
+
+    /// <summary>Writes the registers to the device, in bursts of sequential registers.</summary>
+    public static void BurstWriteDev(this IEnumerable<Register> registers, IOProgressCallbackType progressCallback = null)
+    {
+        registers.Bits().BurstWriteDev(progressCallback);
+    }
+
+    /// <summary>The register's value in hex, e.g. "0x1F40".</summary>
+    public static string GetBitValueHexString(this Register register)
+        => InterfaceExtension.GetBitValueHexString(register);
+
+    public static void DiscardPendingValueChangedEvent(this IEnumerable<Register> registers)
+    {
+        registers.ForEach(_register => _register.DiscardPendingValueChanged());
+    }
+
+    public static void NotifyValueChanged(this IEnumerable<Register> registers)
+    {
+        registers.ForEach(_register => _register.NotifyValueChanged());
     }
 }

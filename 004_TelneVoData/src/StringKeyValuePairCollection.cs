@@ -19,6 +19,7 @@ public class StringKeyValuePairCollection<T> : IEnumerable<KeyValuePair<string, 
     public string Name { get; private set; }
     public IEnumerable<string> Keys { get { return m_Keys; } }
     public int Count { get { return m_Keys.Count; } }
+    public IEnumerable<T> Values { get { return m_Keys.Select(_key => m_Values[_key]); } }
 
     public T this[string key]
     {

@@ -9,7 +9,7 @@ using System.Windows.Forms;
 
 using LookAndFeel;
 using TelneVo.Library;
-using TelneVo.Library.CMOD;
+using TelneVo.Cmod;
 using TelneVo.Library.GUI;
 using TelneVo.Setup;
 using TelneVo.Library.Exceptions;
@@ -143,8 +143,8 @@ namespace TelneVo
                 int length = firmware_buffer_size - 134;
 
                 // A file shorter than 84 bytes makes one of these copies throw, and the catch
-                // shows an error and stops the worker. A file of exactly 134 bytes yields no data
-                // frames.
+                // shows an error, stops the worker and reports invalid length. A file of exactly
+                // 134 bytes yields no data frames.
                 Buffer.BlockCopy(firmware_buffer, 0, header_buffer, 0, header_size);
                 Buffer.BlockCopy(firmware_buffer, header_size, session_start_buffer, 0, packet_size);
                 Buffer.BlockCopy(firmware_buffer, firmware_buffer_size - 84, app_valid_buffer, 0, packet_size);
@@ -180,6 +180,7 @@ namespace TelneVo
             }
             catch (Exception ex)
             {
+                firmware_buffer_size = -2;
                 this.stopReadWorker();
 
                 ErrMsgBox.Show(this, ex, "Error", TelneVoFontType.WelrevexDefault);
@@ -621,8 +622,8 @@ namespace TelneVo
         {
 
             // This returns 0 on the first byte that is not busy. If the chip is still busy after
-            // more than 10,000 polls at 250 ms, it returns -255. If a stop is requested before the
-            // first read, it returns -1.
+            // more than 10,000 polls at 250 ms, it returns -255. A stop request returns -5, the
+            // cancelled result.
             int ret = -1;
 
             int count = 0;
@@ -632,6 +633,7 @@ namespace TelneVo
             {
                 if (TryWorkerStop == true)
                 {
+                    ret = -5;
                     break;
                 }
 
@@ -669,7 +671,7 @@ namespace TelneVo
         {
             // Only 0 and 0xF0 end the wait at once. Any other byte keeps it polling at 100 ms
             // until more than 10,000 reads, and then its negated value is returned. A stop request
-            // returns the last negated byte, or -1 if nothing was read yet.
+            // returns -5, the cancelled result.
             int ret = -1;
 
             int count = 0;
@@ -679,6 +681,7 @@ namespace TelneVo
             {
                 if (TryWorkerStop == true)
                 {
+                    ret = -5;
                     break;
                 }
 

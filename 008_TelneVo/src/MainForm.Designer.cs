@@ -233,7 +233,8 @@ namespace TelneVo
             // m_ToolsToolStripMenuItem
             // 
             this.m_ToolsToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.m_firmwareUpdateToolStripMenuItem});
+            this.m_firmwareUpdateToolStripMenuItem,
+            this.toolStripSeparator9});
             this.m_ToolsToolStripMenuItem.Name = "m_ToolsToolStripMenuItem";
             this.m_ToolsToolStripMenuItem.Size = new System.Drawing.Size(47, 20);
             this.m_ToolsToolStripMenuItem.Text = "&Tools";
@@ -356,8 +357,7 @@ namespace TelneVo
             this.m_DecompressToolStripMenuItem,
             this.toolStripSeparator8,
             this.m_EncryptToolStripMenuItem,
-            this.m_DecryptToolStripMenuItem,
-            this.toolStripSeparator9});
+            this.m_DecryptToolStripMenuItem});
             this.m_SWDevToolsToolStripMenuItem.Name = "m_SWDevToolsToolStripMenuItem";
             this.m_SWDevToolsToolStripMenuItem.Size = new System.Drawing.Size(174, 22);
             this.m_SWDevToolsToolStripMenuItem.Text = "SW Dev Tools";

@@ -158,8 +158,7 @@ namespace TelneVo
         #region Load program data
 
         /// <summary>
-        /// The field is cleared after closing, so later calls do nothing. The firmware update entry
-        /// and its separator are revealed here when ShowFirmwareUpdate is set.
+        /// The field is cleared after closing, so later calls do nothing.
         /// </summary>
         private void MainForm_CloseSplashScreen()
         {
@@ -171,12 +170,6 @@ namespace TelneVo
             m_SplashScreenForm.Close();
             m_SplashScreenForm.Dispose();
             m_SplashScreenForm = null;
-
-            if (this.UserConfigs.ProgramConsts.ShowFirmwareUpdate)
-            {
-                m_firmwareUpdateToolStripMenuItem.Visible = true;
-                toolStripSeparator9.Visible = true;
-            }
         }
 
         /// <summary>
@@ -247,6 +240,9 @@ namespace TelneVo
         private void MainForm_EndStartupWork()
         {
             this.ProgramData.Device.Slaves.Registers().SetValueDirty(true);     // For Lazy bit update regardless of UI creation timing
+
+            // The C++ code tool needs loaded device data, so it is enabled here, after the load.
+            m_CPPCodeToolStripMenuItem.Enabled = !AppData.ProgramData.Device.IsEmpty;
         }
 
         /// <param name="sender">[UseAsIs]</param>
@@ -1359,6 +1355,7 @@ namespace TelneVo
                         if (this.MainForm_SyncFTDIDevice(ref portIndex))
                         {
                             this.MainForm_Connect(MenuToolStrip_GetSelectedCmodType(), portIndex);
+                            this.MainForm_IdentifyConnected();
                             this.MainForm_SyncDevice();
                         }                        
                     }
@@ -1383,28 +1380,20 @@ namespace TelneVo
 
                     try
                     {
-                        var portIndex = 0u;
-
                         // Address and port start empty and are filled from the dialog on OK.
                         string serv_addr = "";
                         string port_num = "";
 
                         var cmod = "SOCKET";
 
-
-
-                        // Step 1: check host (from SocketConnForm)
-
-                        this.MainForm_SocketConn(ref serv_addr, ref port_num);
-
-                        // Step 2: connect to device
-
-                        this.MainForm_SocketConnect(cmod, serv_addr, port_num);
-
-                        // Step 2: check device
-
-                        this.MainForm_Connect(MenuToolStrip_GetSelectedCmodType(), portIndex);
-                        this.MainForm_SyncDevice();
+                        // Step 1: check host (from SocketConnForm); Cancel ends here unconnected.
+                        if (this.MainForm_SocketConn(ref serv_addr, ref port_num))
+                        {
+                            // Step 2: connect to device and check it
+                            this.MainForm_SocketConnect(cmod, serv_addr, port_num);
+                            this.MainForm_IdentifyConnected();
+                            this.MainForm_SyncDevice();
+                        }
                     }
                     catch (Exception ex)
                     {
@@ -1437,6 +1426,8 @@ namespace TelneVo
                         // Step 2: check device (SPMI Only)
 
                         this.MainForm_SPMISlaveConnect();
+
+                        this.MainForm_IdentifyConnected();
 
                         this.MainForm_SyncDevice();
                     }
@@ -1566,6 +1557,7 @@ namespace TelneVo
             {
                 AppData.UserConfigs.ProgramOpts.DataFileType = DataFileDescriptor.MatchFileHeader(dialog.SelectedDataFileFullPath).ToString();
                 AppData.UserConfigs.ProgramOpts.DataFilePath = dialog.SelectedDataFileName;
+                AppData.UserConfigs.ProgramOpts.NoDataFile = false;
             }
             else
             {
@@ -1907,14 +1899,21 @@ namespace TelneVo
         {
             base.OnHandleCreated(e);
 
-            // The IDs appended here must match the cases in WndProc.
-            var sysMenuHandle = GetSystemMenu(this.Handle, false);
+            // The IDs appended here must match the cases in WndProc. Where there is no Win32
+            // system menu (Mono on X11 has no user32), the window goes without these entries.
+            try
+            {
+                var sysMenuHandle = GetSystemMenu(this.Handle, false);
 
-            AppendMenu(sysMenuHandle, MF_SEPARATOR, 0, string.Empty);
-            AppendMenu(sysMenuHandle, MF_STRING, SYSMENU_SHOW_MENU_SHORTCUTS_ID, "Show/Hide Menu Shortcuts");
-            AppendMenu(sysMenuHandle, MF_SEPARATOR, 0, string.Empty);
-            AppendMenu(sysMenuHandle, MF_STRING, SYSMENU_JOB_MANAGER_ID, "Job Manager...");
-            AppendMenu(sysMenuHandle, MF_STRING, SYSMENU_INFO_ID, "Information...");
+                AppendMenu(sysMenuHandle, MF_SEPARATOR, 0, string.Empty);
+                AppendMenu(sysMenuHandle, MF_STRING, SYSMENU_SHOW_MENU_SHORTCUTS_ID, "Show/Hide Menu Shortcuts");
+                AppendMenu(sysMenuHandle, MF_SEPARATOR, 0, string.Empty);
+                AppendMenu(sysMenuHandle, MF_STRING, SYSMENU_JOB_MANAGER_ID, "Job Manager...");
+                AppendMenu(sysMenuHandle, MF_STRING, SYSMENU_INFO_ID, "Information...");
+            }
+            catch (Exception ex) when (ex is EntryPointNotFoundException || ex is DllNotFoundException)
+            {
+            }
         }
 
         protected override void WndProc(ref Message m)
@@ -1963,6 +1962,10 @@ namespace TelneVo
             m_ConnectSocketToolStripMenuItem.Visible = AppData.UserConfigs.ExecParams.EngMode;
             m_ConnectSPMIToolStripMenuItem.Visible = AppData.UserConfigs.ProgramConsts.ShowSPMIInterface;
 
+            // The program starts unconnected: Disconnect and Synchronize wait for a connection.
+            m_DisconnectToolStripMenuItem.Enabled = false;
+            m_SynchronizeToolStripMenuItem.Enabled = false;
+
             this.MenuToolStrip_InitializeOptionMenu();
             this.MenuToolStrip_InitializeToolMenu();
             this.MenuToolStrip_InitializeAdminMenu();
@@ -2000,8 +2003,10 @@ namespace TelneVo
             toolStripMenuItem.Tag = tag;
             toolStripMenuItem.Click += openHandler;
 
-            // The Tools menu starts hidden and appears with its first added entry.
+            // Without the firmware update entry, the Tools menu starts hidden and appears with its
+            // first added entry.
             m_ToolsToolStripMenuItem.Visible = true;
+            toolStripSeparator9.Visible = m_firmwareUpdateToolStripMenuItem.Available;
             m_ToolsToolStripMenuItem.DropDownItems.Add(toolStripMenuItem);
 
             MenuShortcuts_CreateToolShortcut(toolStripMenuItem, text);
@@ -2214,16 +2219,19 @@ namespace TelneVo
 
         private void MenuToolStrip_InitializeToolMenu()
         {
-            m_ToolsToolStripMenuItem.Visible = false;
+            // The firmware update entry, and with it the Tools menu, is offered when
+            // ShowFirmwareUpdate is set; its separator appears once tool entries follow it.
+            m_ToolsToolStripMenuItem.Visible = AppData.UserConfigs.ProgramConsts.ShowFirmwareUpdate;
+            m_firmwareUpdateToolStripMenuItem.Visible = AppData.UserConfigs.ProgramConsts.ShowFirmwareUpdate;
         }
 
         private void MenuToolStrip_InitializeAdminMenu()
         {
-            // The Admin menu exists only in engineer mode, and the C++ code tool needs loaded
-            // device data.
+            // The Admin menu exists only in engineer mode. The C++ code tool stays disabled until
+            // the device data is loaded (MainForm_EndStartupWork).
             m_AdminToolStripMenuItem.Visible = AppData.UserConfigs.ExecParams.EngMode;
 
-            m_CPPCodeToolStripMenuItem.Enabled = !AppData.ProgramData.Device.IsEmpty;
+            m_CPPCodeToolStripMenuItem.Enabled = false;
         }
 
         #endregion

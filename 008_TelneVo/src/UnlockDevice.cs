@@ -293,7 +293,7 @@ namespace TelneVo
         /// </summary>
         private Func<string, string> CharCaseConversionFunc;
         private ADICheckBox checkBoxIncProtected;
-        private ComboBox comboBoxCaseCtrl;
+        private System.Windows.Forms.ComboBox comboBoxCaseCtrl;
 
         public CPPCodeForm()
         {
@@ -320,14 +320,14 @@ namespace TelneVo
         /// The alignment width is measured over all registers, protected ones included, so toggling
         /// the checkbox never shifts the value column. For register "CTRL" with longest bit "EN",
         /// the width is 4 + 2 + 2 = 8. The bit define "CTRL_EN" (7) then still gets at least one
-        /// space.
+        /// space. A register without bits counts with its name alone.
         /// </summary>
         private string GenerateCodeText()
         {
             // the max length of register and bit names for alignment
             var maxRegBitNameLength = AppData.ProgramData.Device.Slaves.Registers().Max
             (
-                _reg => _reg.Name.Length + _reg.Bits.Max(_bit => _bit.Name.Length)
+                _reg => _reg.Name.Length + _reg.Bits.Select(_bit => _bit.Name.Length).DefaultIfEmpty().Max()
             ) + 2;
 
             // every slave

@@ -1,6 +1,6 @@
 using LookAndFeel;
 using TelneVo.Library.GUI;
-using TelneVo.Library.GUI.Worker;
+using static TelneVo.Library.GUI.Worker;
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;

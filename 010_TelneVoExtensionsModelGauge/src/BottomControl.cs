@@ -1,10 +1,9 @@
 using LookAndFeel;
 using TelneVo.Data;
-using TelneVo.Data.ProgramData;
+using static TelneVo.Data.ProgramData;
 using TelneVo.Library;
 using TelneVo.Library.GUI;
-using TelneVo.Library.GUI.Worker;
-using TelneVo.Setup.Communication;
+using static TelneVo.Library.GUI.Worker;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -56,6 +56,7 @@ namespace TelneVo.Extensions.ModelGauge
             m_TableLayoutPanelRoot.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
             m_TableLayoutPanelRoot.ColumnStyles.Add(new ColumnStyle());
             m_TableLayoutPanelRoot.Controls.Add(m_GaugeDashboard, 0, 0);
+            m_TableLayoutPanelRoot.Controls.Add(m_TimeDashboard, 1, 0);
             m_TableLayoutPanelRoot.Dock = DockStyle.Fill;
             m_TableLayoutPanelRoot.Location = new System.Drawing.Point(0, 0);
             m_TableLayoutPanelRoot.Margin = new Padding(0);

@@ -3,10 +3,9 @@ using System.Linq;
 using System.Collections.Generic;
 using TelneVo.Data;
 using TelneVo.Library;
-using TelneVo.Data.ProgramData;
+using TelneVo.Setup;
+using static TelneVo.Data.ProgramData;
 using static TelneVo.Data.ExtUIDataExtension;
-using static TelneVo.Library.EnumerableExtension;
-using static TelneVo.Library.NameableExtension;
 using static System.Linq.Enumerable;
 
 namespace TelneVo.Extensions.ModelGauge
@@ -225,7 +224,7 @@ namespace TelneVo.Extensions.ModelGauge
             if (initialState) AssertBit(HibEnBitItemName);
         }
 
-        static IEnumerable<ExtUIDataItem> DevInfos => s_ExtUIData["DEVICE"];
+        static IEnumerable<ExtUIDataItem> DevInfos => s_ExtUIData["DEVICE"].ChildrenOrEmpty();
 
         #endregion
     }

@@ -5,7 +5,7 @@ using System.Linq;
 using static TelneVo.Extensions.ModelGauge.ModelData;
 
 using TelneVo.Data;
-using TelneVo.Data.ProgramData;
+using static TelneVo.Data.ProgramData;
 using TelneVo.Library;
 using TelneVo.Library.GUI;
 
@@ -177,6 +177,12 @@ namespace TelneVo.Extensions.ModelGauge
 
         private static void writeAndVerifyWhileWriteable(ProgressBoxWorker worker, IniFile iniFile, bool verifyOnly)
         {
+            if (verifyOnly)
+            {
+                verifyIni(worker, iniFile);
+                return;
+            }
+
             worker.UpdateProgress(0, "Start Load ...");
             Delay.Milliseconds(5);
 
@@ -434,6 +440,29 @@ namespace TelneVo.Extensions.ModelGauge
 
             hibCfgRegister.WriteDev(initHibCfg); // Restore
             progress = 0;
+        }
+
+        /// <summary>
+        /// Reads the model table and the file's registers back from the device and compares them
+        /// with the file, writing nothing.
+        /// </summary>
+        private static void verifyIni(ProgressBoxWorker worker, IniFile iniFile)
+        {
+            worker.UpdateProgress(10, "Verifying model data ...");
+            if (iniFile.m_ModelData.Any())
+            {
+                ModelData.ReadRegisters();
+                if (!ModelData.RegisterTable.SelectMany(_row => _row).Select(_register => _register.IntValue).SequenceEqual(iniFile.m_ModelData))
+                    throw Exceptions.New<Exception>("IC table does not match.");
+            }
+
+            worker.UpdateProgress(50, "Verifying INI registers ...");
+            foreach (var pair in iniFile.m_IniRegisterValuePairs)
+            {
+                pair.Register.ReadDev();
+                if (pair.Register.IntValue != (pair.Value & pair.Register.BitMask()))
+                    throw Exceptions.New<Exception>("{0} does not match.", pair.Register.Name);
+            }
         }
 
         // Shortcut way. Register value is overriden.

@@ -20,7 +20,7 @@ namespace TelneVo.Extensions.ModelGauge
         private static RegisterValuePairList<int> s_ModelDataUnlockCommands = null;
         private static RegisterValuePairList<int> s_ModelDataLockCommands = null;
 
-        private static IEnumerable<ExtUIDataItem> LoadModelConfigs => s_ExtUIData["LDMDL_CONFIG"];
+        private static IEnumerable<ExtUIDataItem> LoadModelConfigs => s_ExtUIData["LDMDL_CONFIG"].ChildrenOrEmpty();
 
         private static Register[] s_RewritingRegisters = null;
         public static int NumOfRows => s_ModelDataRegisters.Length;

@@ -14,8 +14,6 @@ using TableLayoutPanel = TelneVo.Library.GUI.TableLayoutPanel;
 using ErrMsgBox = TelneVo.Library.GUI.ErrMsgBox;
 using YesNoMsgBox = TelneVo.Library.GUI.YesNoMsgBox;
 using Worker = TelneVo.Library.GUI.Worker;
-using NotifyValueChangedExtension = TelneVo.Library.NotifyValueChangedExtension;
-using BoolCounterExtension = TelneVo.Library.BoolCounterExtension;
 using StringExtension = TelneVo.Library.StringExtension;
 
 using ProgramData = TelneVo.Data.ProgramData;
@@ -27,7 +25,6 @@ using AppData = TelneVo.Setup.AppData;
 
 namespace TelneVo.Extensions.ModelGauge
 {
-    using RegisterGridView = TelneVo.Extensions.ModelGauge.RegisterGridView;
 
     /// <summary>
     /// Client primary object, which initializes all required implementations in
@@ -373,6 +370,7 @@ namespace TelneVo.Extensions.ModelGauge
             this.m_TabControlRoot.Controls.Add(this.m_TabPageSystemCurrent);
             this.m_TabControlRoot.Controls.Add(this.m_TabPageSmartCharging);
             this.m_TabControlRoot.Controls.Add(this.m_TabPageJEITA);
+            this.m_TabControlRoot.Controls.Add(this.m_TabPageTimeTo);
             this.m_TabControlRoot.Controls.Add(this.m_TabPageAlerts);
             this.m_TabControlRoot.Controls.Add(this.m_TabPageAllRegisters);
             this.m_TabControlRoot.Controls.Add(this.m_TabPageAllNvmRegisters);

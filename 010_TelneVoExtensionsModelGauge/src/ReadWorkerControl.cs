@@ -277,11 +277,14 @@ namespace TelneVo.Extensions.ModelGauge
                 if (!continuous)
                     break;
 
-                // Log if on schedule
+                // Log if on schedule: once the log period has run down
                 if ((log != null) && m_EveryTimeBoxLog.Checked)
                 {
-                    writeLog(log, DateTime.Now);
-                    logElapsed = logPeriod;
+                    if (logElapsed <= 0)
+                    {
+                        writeLog(log, DateTime.Now);
+                        logElapsed = logPeriod;
+                    }
                 }
                 else
                 {

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using TelneVo.Library;
 using TelneVo.Library.GUI;
 using TelneVo.Data;
-using TelneVo.Data.ProgramData;
+using static TelneVo.Data.ProgramData;
 
 namespace TelneVo.Extensions.ModelGauge
 {

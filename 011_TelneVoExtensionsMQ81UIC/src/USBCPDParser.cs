@@ -164,9 +164,13 @@ namespace TelneVo.Extensions.MQ81_UIC {
                     break;
 
                 case OpCodeVDMDiscoverSVIDs:
+                    // Each object holds two SVIDs, the first in its upper 16 bits. A zero SVID
+                    // only pads the last object, so it is left out.
                     string[] svidStrList =
                         (from _dataObj in dataObjs
-                         select _dataObj.HexStringPrefixed0x(16)).ToArray();
+                         from _svid in new[] { (_dataObj >> 16).GetMasked(16), _dataObj.GetMasked(16) }
+                         where _svid != 0
+                         select _svid.HexStringPrefixed0x(16)).ToArray();
 
                     parseRespCallback?.Invoke(uicOpCode, svidStrList);
                     break;

@@ -26,6 +26,15 @@ public class BoolCounter
     /// <summary>
     /// Drops every level.
     /// </summary>
+    /// <summary>
+    /// Counts true until the flag is disposed.
+    /// </summary>
+    public DisposableFlag GetOneTimeFlag()
+    {
+        BoolValue = true;
+        return new DisposableFlag(() => BoolValue = false);
+    }
+
     public void Reset()
     {
         var old = BoolValue;

@@ -25,4 +25,10 @@ public static class Delay
         while (watch.ElapsedTicks < ticks)
             Thread.SpinWait(20);
     }
+
+    public static void Milliseconds(int msec)
+    {
+        if (msec > 0)
+            Thread.Sleep(msec);
+    }
 }

@@ -14,6 +14,18 @@ public sealed class DisposableFlag : IDisposable
         m_Release = release;
     }
 
+    /// <summary>
+    /// A flag that raises disposed (with the flag as sender) when disposed; Tag keeps tag for the
+    /// handler.
+    /// </summary>
+    public DisposableFlag(object owner, object tag, EventHandler disposed)
+    {
+        Tag = tag;
+        m_Release = () => disposed?.Invoke(this, EventArgs.Empty);
+    }
+
+    public object Tag { get; private set; }
+
     public void Dispose()
     {
         var release = m_Release;

@@ -60,6 +60,25 @@ public static class InlineFunction
         }
     }
 
+    /// <summary>
+    /// Gives the value of a reference written in brackets, e.g. "[DEVNAME.ID@FG]" gives the bit's
+    /// value; set by whoever knows the references (the device data).
+    /// </summary>
+    public static Func<string, object> ReferenceResolver { get; set; }
+
+    /// <summary>
+    /// As Translate(expr); with resolveReferences each "[reference]" is first replaced by the
+    /// value ReferenceResolver gives it. A reference that cannot be resolved throws.
+    /// </summary>
+    public static object Translate(string expr, bool resolveReferences)
+    {
+        if (resolveReferences && expr != null && ReferenceResolver != null)
+        {
+            expr = Regex.Replace(expr, @"\[([^\[\]]+)\]", _match => Convert.ToString(ReferenceResolver(_match.Groups[1].Value.Trim()), CultureInfo.InvariantCulture));
+        }
+        return Translate(expr);
+    }
+
     public static int? ConvertResultToInt32(object result)
     {
         var value = ConvertResultToDouble(result);

@@ -19,6 +19,8 @@ public static class IntegerExtension
     /// <summary>value, but no more than max.</summary>
     public static int LimitMax(this int value, int max) => Math.Min(value, max);
 
+    public static double LimitMax(this double value, double max) => Math.Min(value, max);
+
     /// <summary>The two bytes swapped: 0x3412 gives 0x1234.</summary>
     public static ushort SwapEndian(this ushort value) => (ushort)((value << 8) | (value >> 8));
 
@@ -53,6 +55,15 @@ public static class IntegerExtension
 
     /// <summary>The low bits bits of value.</summary>
     public static byte GetMasked(this byte value, int bits) => (byte)(value & BitTool.UIntMaskOf(bits));
+
+    /// <summary>The low bits bits of value.</summary>
+    public static int GetMasked(this int value, int bits) => unchecked((int)((uint)value & BitTool.UIntMaskOf(bits)));
+
+    /// <summary>HexString with "0x" before it, e.g. 0xA0 with 16 bits gives "0x00A0".</summary>
+    public static string HexStringPrefixed0x(this int value, int bits) => "0x" + value.HexString(bits);
+
+    /// <summary>value as its four bytes, in the byte order asked.</summary>
+    public static byte[] ToBytes(this int value, bool littleEndian) => DeviceBitConverter.Create(littleEndian).GetBytes(value, 4);
 
     /// <summary>value in as few bytes as hold it (at least one), in the byte order asked.</summary>
     public static byte[] ToShortestBytes(this int value, bool littleEndian)

@@ -1,5 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Linq.Expressions;
 
 namespace TelneVo.Library;
 
@@ -17,5 +20,29 @@ public static class PropertyChangedEventArgsExtension
         if (e == null || string.IsNullOrEmpty(e.PropertyName))
             return new string[0];
         return e.PropertyName.Split(',').Select(_name => _name.Trim()).Where(_name => _name.Length > 0).ToArray();
+    }
+}
+
+/// <summary>
+/// Listening to PropertyChanged of objects and telling which property a change names.
+/// </summary>
+public static class NotifyPropertyChangedExtension
+{
+    /// <summary>
+    /// True when names, from PropertyNames(), include the property the expression names, or are
+    /// empty, meaning every property of source changed.
+    /// </summary>
+    public static bool CheckPropertyChanged<T>(this INotifyPropertyChanged source, string[] names, Expression<Func<T>> property)
+    {
+        return names.NullOrEmpty() || names.Contains(((MemberExpression)property.Body).Member.Name);
+    }
+
+    /// <summary>
+    /// Adds handler to PropertyChanged of every source.
+    /// </summary>
+    public static void AddPropertyChangedEventListener<T>(this IEnumerable<T> sources, PropertyChangedEventHandler handler) where T : INotifyPropertyChanged
+    {
+        foreach (var source in sources)
+            source.PropertyChanged += handler;
     }
 }

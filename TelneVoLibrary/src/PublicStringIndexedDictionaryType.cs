@@ -28,7 +28,39 @@ public class PublicStringIndexedDictionaryType<T> : IEnumerable<KeyValuePair<str
         set { m_Items[key] = value; }
     }
 
+    /// <summary>
+    /// Sets the value of key; a key not held yet is added only with addIfMissing, otherwise it
+    /// throws KeyNotFoundException.
+    /// </summary>
+    public void SetValue(string key, T value, bool addIfMissing)
+    {
+        if (!addIfMissing && !m_Items.ContainsKey(key))
+            throw new KeyNotFoundException(MyString.Format("\"{0}\" is not found.", key));
+        m_Items[key] = value;
+    }
+
     public int Count => m_Items.Count;
+
+    public IEnumerable<string> Keys => m_Items.Keys;
+
+    public IEnumerable<T> Values => m_Items.Values;
+
+    public void SetValues(IEnumerable<KeyValuePair<string, T>> items, bool addIfMissing)
+    {
+        foreach (var item in items)
+            SetValue(item.Key, item.Value, addIfMissing);
+    }
+
+    /// <summary>
+    /// The first key whose value equals value; null when none does.
+    /// </summary>
+    public string KeyOf(T value)
+    {
+        foreach (var item in m_Items)
+            if (Equals(item.Value, value))
+                return item.Key;
+        return null;
+    }
 
     public void Clear() => m_Items.Clear();
 

@@ -47,6 +47,19 @@ public static class SequenceExtension
 
     public static bool NotEmpty<T>(this IEnumerable<T> sequence) => !sequence.NullOrEmpty();
 
+    /// <summary>
+    /// Throws the collected exceptions together, in the order collected, as one
+    /// Exceptions.FIFOedException; nothing when there are none.
+    /// </summary>
+    public static void ThrowIfNotEmpty(this IEnumerable<Exception> exceptions)
+    {
+        if (exceptions.NotEmpty())
+            throw new TelneVo.Exceptions.FIFOedException(exceptions);
+    }
+
+    /// <summary>The number of items; 0 for null.</summary>
+    public static int SafeCount<T>(this IEnumerable<T> sequence) => sequence == null ? 0 : sequence.Count();
+
     public static void ForEach<T>(this IEnumerable<T> sequence, Action<T> action)
     {
         foreach (var item in sequence.ToArray())
@@ -61,9 +74,10 @@ public static class SequenceExtension
     /// <summary>The items that are not null.</summary>
     public static IEnumerable<T> NotNull<T>(this IEnumerable<T> sequence) where T : class => sequence.Where(_item => _item != null);
 
-    /// <summary>A copy of array cut or zero-padded to length items.</summary>
-    public static T[] Resize<T>(this T[] array, int length)
+    /// <summary>A copy of items cut or zero-padded to length items.</summary>
+    public static T[] Resize<T>(this IEnumerable<T> items, int length)
     {
+        var array = items.ToArray();
         var copy = new T[length];
         Array.Copy(array, copy, Math.Min(length, array.Length));
         return copy;
@@ -73,11 +87,22 @@ public static class SequenceExtension
     /// bytes made length long at their most significant end (the end when littleEndian, else the
     /// start): cut there, or padded there with zeros.
     /// </summary>
-    public static IEnumerable<byte> Resize(this IEnumerable<byte> bytes, int length, bool littleEndian)
+    public static byte[] Resize(this IEnumerable<byte> bytes, int length, bool littleEndian)
     {
         var array = bytes.ToArray();
         var lsbFirst = littleEndian ? array : array.Reverse().ToArray();
         var resized = lsbFirst.Take(length).Concat(Enumerable.Repeat((byte)0, Math.Max(0, length - lsbFirst.Length))).ToArray();
         return littleEndian ? resized : resized.Reverse().ToArray();
+    }
+
+    /// <summary>
+    /// The value of the first pair whose key is key, without regard to case; default when none is.
+    /// </summary>
+    public static T ValueOf<T>(this IEnumerable<KeyValuePair<string, T>> pairs, string key)
+    {
+        foreach (var pair in pairs)
+            if (string.Equals(pair.Key, key, StringComparison.OrdinalIgnoreCase))
+                return pair.Value;
+        return default(T);
     }
 }

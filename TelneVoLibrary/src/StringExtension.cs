@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Numerics;
 using System.Text.RegularExpressions;
 
 namespace TelneVo.Library;
@@ -18,6 +19,63 @@ public static class StringExtension
         => string.Equals(text, other, StringComparison.OrdinalIgnoreCase);
 
     public static bool IsMeaningful(this string text) => !text.IsNotMeaningful();
+
+    /// <summary>text in double quotes, e.g. "Status" gives "\"Status\"".</summary>
+    public static string EncloseDoubleQutoes(this string text) => "\"" + text + "\"";
+
+    /// <summary>text in parentheses, e.g. "addr,cmd" gives "(addr,cmd)".</summary>
+    public static string EncloseWithParenthesises(this string text) => "(" + text + ")";
+
+    /// <summary>
+    /// A number as ConvertSigned reads it, of any size, in as few bytes as hold it (at least one),
+    /// in the byte order asked: "0x1234" gives 12 34 (big endian), "-1" gives FF, "255" gives FF.
+    /// Text that is no number throws FormatException.
+    /// </summary>
+    public static byte[] SignedStringToShortestByteArray(this string text, bool littleEndian)
+    {
+        if (text.IsNotMeaningful())
+            throw new FormatException("No number is given.");
+        var t = text.Trim();
+        var negative = t.StartsWith("-");
+        if (negative)
+            t = t.Substring(1);
+        int radix = 10;
+        if (t.StartsWith("0x", StringComparison.OrdinalIgnoreCase))
+            radix = 16;
+        else if (t.StartsWith("0b", StringComparison.OrdinalIgnoreCase))
+            radix = 2;
+        if (radix != 10)
+            t = t.Substring(2);
+        if (t.Length == 0)
+            throw new FormatException(MyString.Format("\"{0}\" is not a number.", text));
+        var number = BigInteger.Zero;
+        foreach (var c in t)
+        {
+            var digit = Uri.IsHexDigit(c) ? Uri.FromHex(c) : radix;
+            if (digit >= radix)
+                throw new FormatException(MyString.Format("\"{0}\" is not a number.", text));
+            number = number * radix + digit;
+        }
+        if (negative)
+            number = -number;
+        // ToByteArray gives the shortest two's complement, low byte first; a positive number
+        // drops the sign byte it may add.
+        var bytes = number.ToByteArray().ToList();
+        while (number.Sign >= 0 && bytes.Count > 1 && bytes[bytes.Count - 1] == 0)
+            bytes.RemoveAt(bytes.Count - 1);
+        if (!littleEndian)
+            bytes.Reverse();
+        return bytes.ToArray();
+    }
+
+    /// <summary>text without one pair of surrounding double quotes, if it has them.</summary>
+    public static string TrimDoubleQutoes(this string text) => (text != null && text.Length >= 2 && text[0] == '"' && text[text.Length - 1] == '"') ? text.Substring(1, text.Length - 2) : text;
+
+    /// <summary>The comma-separated pieces of text, trimmed; commas inside brackets or quotes do not split.</summary>
+    public static string[] ParseCommaed(this string text) => text.NakedSplitByComma(NakedSplitOptions.TrimEntries | NakedSplitOptions.RemoveEmptyEntries);
+
+    /// <summary>The same as SyntaxTool.StringToBool.</summary>
+    public static bool StringToBool(this string text, bool fallback) => SyntaxTool.StringToBool(text, fallback);
 
     /// <summary>The comma-separated items of text, trimmed, empty ones left out; none for null.</summary>
     public static string[] SplitByComma(this string text)
@@ -71,6 +129,17 @@ public static class StringExtension
     }
 
     public static uint ConvertUnsigned(this string text) => unchecked((uint)text.ConvertSigned());
+
+    /// <summary>
+    /// A number as ConvertSigned reads it, else a decimal fraction ("0.01"); other text throws
+    /// FormatException.
+    /// </summary>
+    public static double ConvertSignedOrDouble(this string text)
+    {
+        if (text.TryConvertSigned(out int value))
+            return value;
+        return double.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture);
+    }
 
     public static Match RegexMatch(this string text, string pattern, bool ignoreCase = false)
         => Regex.Match(text ?? "", pattern, ignoreCase ? RegexOptions.IgnoreCase : RegexOptions.None);
@@ -137,4 +206,29 @@ public static class StringExtension
     /// <summary>text split at separator, without empty pieces.</summary>
     public static string[] EmptyRemovedSplit(this string text, char separator)
         => (text ?? "").Split(new[] { separator }, StringSplitOptions.RemoveEmptyEntries);
+
+    public static bool InsensitivelyNotEquals(this string text, string other)
+        => !text.InsensitivelyEquals(other);
+
+    /// <summary>
+    /// The text without its first length characters.
+    /// </summary>
+    public static string RemoveHead(this string text, int length)
+        => text.Substring(Math.Min(length, text.Length));
+
+    /// <summary>
+    /// True when the file at path can be opened for writing (created when missing).
+    /// </summary>
+    public static bool IsFileWriteable(this string path)
+    {
+        try
+        {
+            using (new System.IO.FileStream(path, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write, System.IO.FileShare.ReadWrite)) { }
+            return true;
+        }
+        catch (Exception)
+        {
+            return false;
+        }
+    }
 }

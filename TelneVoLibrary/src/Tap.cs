@@ -13,6 +13,7 @@ public class Tap
     readonly object m_Lock = new object();
     int m_Holders;
 
+    public event EventHandler Suspended;
     public event EventHandler Resumed;
 
     public bool IsSuspended
@@ -61,6 +62,7 @@ public class Tap
         foreach (var child in m_Children)
             child.Suspend();
         m_Suspended?.Invoke();
+        Suspended.SafeInvoke(this);
     }
 
     /// <summary>

@@ -48,4 +48,10 @@ public static class ThreadTool
     /// </summary>
     static ISynchronizeInvoke ownerThreadOf(Delegate listener)
         => listener.Target is ISynchronizeInvoke target && target.InvokeRequired ? target : null;
+
+    /// <summary>
+    /// Raises handler with no sender (a static event).
+    /// </summary>
+    public static void SafeInvoke(EventHandler handler)
+        => handler.SafeInvoke(null);
 }

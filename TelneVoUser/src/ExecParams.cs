@@ -1,3 +1,5 @@
+using System.Linq;
+
 namespace TelneVo.User;
 
 /// <summary>
@@ -15,21 +17,16 @@ public class ExecParams
     public bool RegExplorerMode { get; set; }
 
     /// <summary>
-    /// Sets the modes named on the command line: "EngMode", "CmodToolMode" and "RegExplorerMode",
-    /// in any case, with or without a leading '/' or '-'. Other arguments are left alone.
+    /// Sets each mode from the command line: on when it names "EngMode", "CmodToolMode" or
+    /// "RegExplorerMode", in any case, with or without a leading '/' or '-', off otherwise. Other
+    /// arguments are left alone.
     /// </summary>
     public void ParseExecArgs(string[] args)
     {
-        foreach (var arg in args ?? new string[0])
-        {
-            var name = (arg ?? string.Empty).Trim().TrimStart('/', '-');
+        var names = (args ?? new string[0]).Select(_arg => (_arg ?? string.Empty).Trim().TrimStart('/', '-').ToUpperInvariant()).ToArray();
 
-            if (string.Equals(name, "EngMode", System.StringComparison.OrdinalIgnoreCase))
-                EngMode = true;
-            else if (string.Equals(name, "CmodToolMode", System.StringComparison.OrdinalIgnoreCase))
-                CmodToolMode = true;
-            else if (string.Equals(name, "RegExplorerMode", System.StringComparison.OrdinalIgnoreCase))
-                RegExplorerMode = true;
-        }
+        EngMode = names.Contains("ENGMODE");
+        CmodToolMode = names.Contains("CMODTOOLMODE");
+        RegExplorerMode = names.Contains("REGEXPLORERMODE");
     }
 }

@@ -21,6 +21,9 @@ public class ProgramConsts : UserConfigSection
     /// <summary>Device &gt; Connect via SPMI is offered (SHOW SPMI INTERFACE, default no).</summary>
     public bool ShowSPMIInterface => GetBool("SHOW SPMI INTERFACE", false);
 
+    /// <summary>ModelGauge leaves out its Smart Charging and JEITA tabs and SMARTCHG registers (DISABLE SMART CHARGING, default no).</summary>
+    public bool DisableSmartCharging => GetBool("DISABLE SMART CHARGING", false);
+
     /// <summary>Main pages are picked from a tree rather than tabs (USE PAGE NAVIGATION, default no).</summary>
     public bool UsePageNavigation => GetBool("USE PAGE NAVIGATION", false);
 

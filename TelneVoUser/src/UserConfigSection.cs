@@ -21,9 +21,12 @@ public class UserConfigSection
         m_Values = values;
     }
 
-    /// <summary>The value of key, or null when the section lacks it.</summary>
+    /// <summary>The value of key, or null when the section lacks it; setting it saves the file.</summary>
     public string this[string key]
-        => m_Overrides.TryGetValue(key, out var value) || m_Values.TryGetValue(key, out value) ? value : null;
+    {
+        get => m_Overrides.TryGetValue(key, out var value) || m_Values.TryGetValue(key, out value) ? value : null;
+        set => SetValue(key, value);
+    }
 
     /// <summary>The value of key as yes/no (TRUE/FALSE, YES/NO, 1/0), or defaultValue.</summary>
     protected bool GetBool(string key, bool defaultValue)

@@ -11,11 +11,13 @@ namespace DeviceEmulator;
 /// <summary>
 /// A set of register slaves on two buses. An I2C slave answers at its 8-bit address (the R/W bit is
 /// ignored), takes a one-byte register pointer after its write address, stores the bytes written and
-/// returns the stored bytes on reads, the pointer advancing after each byte. An SPMI slave is a
-/// 16-bit addressed register memory. Which slaves are present and their first register contents come
-/// from the device file: one slave a line, "I2C|SPMI address [register=value ...]", hex numbers,
-/// '#' starts a comment. Its path is the environment variable TELNEVO_DEVICE_FILE, else device.txt
-/// beside this assembly; the file is read again at every open.
+/// returns the stored bytes on reads, the pointer advancing after each byte. An I2C slave marked
+/// ADDR16 (e.g. an EEPROM) is a 64 KiB memory that takes a two-byte pointer, high byte first. An
+/// SPMI slave is a 16-bit addressed register memory. Which slaves are present and their first
+/// register contents come from the device file: one slave a line,
+/// "I2C|SPMI address [ADDR16] [register=value ...]", hex numbers, '#' starts a comment. Its path
+/// is the environment variable TELNEVO_DEVICE_FILE, else device.txt beside this assembly; the file
+/// is read again at every open.
 /// </summary>
 internal sealed class EmulatedDevice
 {
@@ -29,6 +31,7 @@ internal sealed class EmulatedDevice
     bool m_I2CRead;
     bool m_I2CAddressed;
     bool m_I2CPointerSet;
+    int m_I2CPointerBytes;
     int m_I2CPointer;
 
     public static string FilePath
@@ -54,8 +57,9 @@ internal sealed class EmulatedDevice
             if (line.Length == 0)
                 continue;
             var parts = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-            var memory = device.AddSlave(parts[0], ParseHex(parts[1]));
-            for (int i = 2; i < parts.Length; i++)
+            var wide = parts.Length > 2 && parts[2].Equals("ADDR16", StringComparison.OrdinalIgnoreCase);
+            var memory = device.AddSlave(parts[0], ParseHex(parts[1]), wide);
+            for (int i = wide ? 3 : 2; i < parts.Length; i++)
             {
                 var pair = parts[i].Split('=');
                 memory[ParseHex(pair[0]) % memory.Length] = (byte)ParseHex(pair[1]);
@@ -76,9 +80,10 @@ internal sealed class EmulatedDevice
         return bus.ToUpperInvariant() + ":" + (bus.Equals("I2C", StringComparison.OrdinalIgnoreCase) ? address & 0xFE : address);
     }
 
-    public byte[] AddSlave(string bus, int address)
+    /// <summary>Adds an empty slave; a wide I2C slave takes a two-byte register pointer.</summary>
+    public byte[] AddSlave(string bus, int address, bool wide = false)
     {
-        var memory = new byte[bus.Equals("I2C", StringComparison.OrdinalIgnoreCase) ? 0x100 : 0x10000];
+        var memory = new byte[bus.Equals("I2C", StringComparison.OrdinalIgnoreCase) && !wide ? 0x100 : 0x10000];
         lock (m_Lock)
             m_Slaves[Key(bus, address)] = memory;
         return memory;
@@ -141,7 +146,10 @@ internal sealed class EmulatedDevice
             m_I2CSlave = Slave("I2C", value);
             m_I2CRead = (value & 1) != 0;
             if (!m_I2CRead)
+            {
                 m_I2CPointerSet = false;
+                m_I2CPointerBytes = 0;
+            }
             return m_I2CSlave != null;
         }
         if (m_I2CSlave == null || m_I2CRead)
@@ -150,13 +158,14 @@ internal sealed class EmulatedDevice
         {
             if (!m_I2CPointerSet)
             {
-                m_I2CPointer = value;
-                m_I2CPointerSet = true;
+                m_I2CPointer = (m_I2CPointerBytes == 0 ? 0 : m_I2CPointer << 8) | value;
+                m_I2CPointerBytes++;
+                m_I2CPointerSet = m_I2CPointerBytes == (m_I2CSlave.Length > 0x100 ? 2 : 1);
             }
             else
             {
                 m_I2CSlave[m_I2CPointer] = value;
-                m_I2CPointer = (m_I2CPointer + 1) & 0xFF;
+                m_I2CPointer = (m_I2CPointer + 1) % m_I2CSlave.Length;
             }
         }
         return true;
@@ -170,7 +179,7 @@ internal sealed class EmulatedDevice
         lock (m_Lock)
         {
             var value = m_I2CSlave[m_I2CPointer];
-            m_I2CPointer = (m_I2CPointer + 1) & 0xFF;
+            m_I2CPointer = (m_I2CPointer + 1) % m_I2CSlave.Length;
             return value;
         }
     }

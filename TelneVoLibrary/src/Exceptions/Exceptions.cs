@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using TelneVo.Library;
 using TelneVo.Library.Exceptions;
 
@@ -41,4 +43,19 @@ public static class Exceptions
     /// A new exception for a path that cannot be reached.
     /// </summary>
     public static InvalidOperationException Unreachable => new InvalidOperationException("Unreachable code was reached.");
+
+    /// <summary>
+    /// Several exceptions thrown as one, in the order they were collected; its message lists
+    /// theirs, one per line.
+    /// </summary>
+    public class FIFOedException : Exception
+    {
+        public FIFOedException(IEnumerable<Exception> exceptions)
+            : base(string.Join(Environment.NewLine, exceptions.Select(_exception => _exception.Message)))
+        {
+            Exceptions = exceptions.ToArray();
+        }
+
+        public Exception[] Exceptions { get; private set; }
+    }
 }
