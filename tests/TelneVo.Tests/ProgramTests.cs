@@ -32,12 +32,6 @@ public class Program_Harness : IDisposable
     public readonly List<string> SplashMessages = new List<string>();
     public MainForm Main;
 
-    static Program_Harness()
-    {
-        // UserConfigs reads its file once per run: a file of our own when these tests come first.
-        Environment.SetEnvironmentVariable("TELNEVO_USER_CONFIG", Path.Combine(Path.GetTempPath(), "telnevo-mainform-tests.usercfg"));
-    }
-
     public Program_Harness()
     {
         m_Timer.Tick += (_s, _e) => answer();
