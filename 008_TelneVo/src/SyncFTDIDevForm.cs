@@ -22,6 +22,8 @@ public class SyncFTDIDevForm : TelneVoFormBase
     private FlowLayoutPanel m_PanelButtons;
     private LookAndFeel.ADIButton m_ButtonOK;
     private LookAndFeel.ADIButton m_ButtonCancel;
+    private string m_PortName;
+    private uint m_DevId;
 
     public SyncFTDIDevForm()
     {
@@ -47,10 +49,12 @@ public class SyncFTDIDevForm : TelneVoFormBase
 
     /// <summary>
     /// Number of boards in the scan list with device ID devId whose description ends in
-    /// portName. A board the scan listed more than once counts once.
+    /// portName. A board the scan listed more than once counts once. The dialog lists the same boards.
     /// </summary>
     public int SyncFTDIDevForm_check_MAXUSB_count(string portName, uint devId)
     {
+        m_PortName = portName;
+        m_DevId = devId;
         return matchingRows(portName, devId).Length;
     }
 
@@ -89,16 +93,11 @@ public class SyncFTDIDevForm : TelneVoFormBase
 
     private void SyncFTDIDevForm_Load(object sender, EventArgs e)
     {
-        var table = AppData.CmodComm.ConnectedFTDIList;
-
         m_ListBoxPorts.Items.Clear();
 
-        if (table != null)
+        foreach (var row in matchingRows(m_PortName ?? string.Empty, m_DevId))
         {
-            foreach (var row in table.Rows.Cast<DataRow>().GroupBy(_row => (_row["Index"] as string)).Select(_group => _group.First()))
-            {
-                m_ListBoxPorts.Items.Add(new PortItem(row));
-            }
+            m_ListBoxPorts.Items.Add(new PortItem(row));
         }
 
         if (m_ListBoxPorts.Items.Count > 0)
