@@ -183,11 +183,10 @@ public static class InterruptBitControlExtension
         var controls = bitControls.ToArray();
         if (controls.Length == 0) return;
 
-        var width = controls.Max(_control => _control.NameLabel.PreferredWidth);
+        // Measured in the widest style a name takes (dirty and override), so no name wraps.
+        var font = CommonFont.Context(9, FontStyle.Bold | FontStyle.Italic);
+        var width = controls.Max(_control => TextRenderer.MeasureText(_control.NameLabel.Text, font).Width);
         foreach (var control in controls)
-        {
-            control.NameLabel.AutoSize = false;
-            control.NameLabel.Width = width;
-        }
+            control.NameLabel.MinimumSize = new Size(width, 0);
     }
 }
