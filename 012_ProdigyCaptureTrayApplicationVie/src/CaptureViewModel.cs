@@ -428,6 +428,7 @@ namespace ProdigyCaptureTrayApplication.ViewModel
                     {
                         captureToFile.OnDatabytesReceived(packet);
                     }
+                    CheckHardwareParameters(packet, transferLength);
                 }
         }
 

@@ -130,6 +130,37 @@ public class LiveCaptureTests
     }
 
     [Fact]
+    public void AcquisitionDoneInABlockEndsTheCaptureByItself()
+    {
+        // The second block's status byte 62 says acquisition done (4).
+        var block = File.ReadAllBytes(CaptureFile());
+        var capture = Path.Combine(NewFolder(), "done.dat");
+        File.WriteAllBytes(capture, block.Concat(block.Select((b, i) => i == 62 ? (byte)4 : b)).ToArray());
+        Attach(true);
+        Environment.SetEnvironmentVariable("LIBUSBDOTNET_CAPTURE_FILE", capture);
+        bool done = false;
+        Action<bool> acquisition = acq => done = acq;
+        CallbackService.Instance.OnAcquisitionDone += acquisition;
+        try
+        {
+            SPMIHostInterface.GetInstance();
+            Assert.Equal(eResponseFlag.Success, SPMIHostInterface.EstablishConnection());
+            var trace = Path.Combine(NewFolder(), "done");
+            Assert.Equal(eResponseFlag.Success, SPMIHostInterface.StartCapture(true, trace));
+            WaitFor(() => done && SessionConfiguration.currentState == eCurrentState.Capture_Started);
+            Assert.Equal(eResponseFlag.Success, SPMIHostInterface.StopCapture());
+            WaitFor(() => SessionConfiguration.currentState == eCurrentState.Capture_Stopped);
+            Assert.Equal(File.ReadAllBytes(capture), File.ReadAllBytes(Path.Combine(trace, "sPMIdata1.dat")));
+            Assert.Equal(4, SPMIHostInterface.GetAllResults().Length);
+        }
+        finally
+        {
+            CallbackService.Instance.OnAcquisitionDone -= acquisition;
+            Attach(true);
+        }
+    }
+
+    [Fact]
     public void NoAnalyserAttachedFailsTheConnection()
     {
         Attach(false);
