@@ -220,7 +220,7 @@ namespace ProdigyCaptureTrayApplication.ViewModel
                     CheckCurrentState();
                  if (devicelist[deviceType].Write(b) == false)
                   { 
-                    new AppException("Send failed", new Exception("Unknown Error While Sending Tuning block"));
+                    throw new AppException("Send failed", new Exception("Unknown Error While Sending Tuning block"));
                    }             
             }
         }
@@ -234,7 +234,7 @@ namespace ProdigyCaptureTrayApplication.ViewModel
 
                if (devicelist[deviceType].Write(sendPacket.ToArray()) == false)
                {
-                   new AppException("Send failed", new Exception("Unknown Error While Sending Tuning block"));
+                   throw new AppException("Send failed", new Exception("Unknown Error While Sending Tuning block"));
                }
             }
         }
@@ -542,7 +542,7 @@ namespace ProdigyCaptureTrayApplication.ViewModel
 
                 if (devicelist[deviceType].Write(settings.TriggerPacket) == false)
                 {
-                    new AppException("Send failed", new Exception("Unknown Error While Sending Trigger"));
+                    throw new AppException("Send failed", new Exception("Unknown Error While Sending Trigger"));
                 }
             }
             

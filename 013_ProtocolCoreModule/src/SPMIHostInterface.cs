@@ -369,8 +369,9 @@ namespace ProtocolCoreModule
                 if (SessionConfiguration.ConnectionStatus)
                 {
                     // Wait blocks the caller until the script is sent. Read and translation errors
-                    // are dropped inside the task, so Success only means the file existed and the
-                    // link was up.
+                    // are dropped inside the task; a packet the analyser does not take gives
+                    // Connection_Fail.
+                    eResponseFlag response = eResponseFlag.Success;
                     Task.Factory.StartNew(() =>
                     {
                         try
@@ -385,10 +386,14 @@ namespace ProtocolCoreModule
                             if (buffer.Count > 0)
                                 liveModule.SendExerciserPacket(buffer);
                         }
+                        catch (ProdigyFramework.AppException)
+                        {
+                            response = eResponseFlag.Connection_Fail;
+                        }
                         catch
                         { }
                     }).Wait();
-                    return eResponseFlag.Success;
+                    return response;
                 }
                 else
                     return eResponseFlag.Connection_Fail;
@@ -405,6 +410,7 @@ namespace ProtocolCoreModule
                 {
                     // Same blocking and error handling as LoadMasterScript; the packets are built
                     // for the given nodeID.
+                    eResponseFlag response = eResponseFlag.Success;
                     Task.Factory.StartNew(() =>
                     {
                         try
@@ -419,10 +425,14 @@ namespace ProtocolCoreModule
                             if (buffer.Count > 0)
                                 liveModule.SendExerciserPacket(buffer);
                         }
+                        catch (ProdigyFramework.AppException)
+                        {
+                            response = eResponseFlag.Connection_Fail;
+                        }
                         catch
                         { }
                     }).Wait();
-                    return eResponseFlag.Success;
+                    return response;
                 }
                 else
                     return eResponseFlag.Connection_Fail;

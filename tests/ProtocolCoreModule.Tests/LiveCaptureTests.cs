@@ -163,10 +163,16 @@ public class LiveCaptureTests
     [Fact]
     public void NoAnalyserAttachedFailsTheConnection()
     {
+        Attach(true);
+        SPMIHostInterface.GetInstance();
+        Assert.Equal(eResponseFlag.Success, SPMIHostInterface.EstablishConnection());
+        var script = Path.Combine(NewFolder(), "master.txt");
+        File.WriteAllText(script, ProtocolCoreModuleTests.MasterScript);
         Attach(false);
         try
         {
-            SPMIHostInterface.GetInstance();
+            // Unplugged after the link: the script's packets do not reach it.
+            Assert.Equal(eResponseFlag.Connection_Fail, SPMIHostInterface.LoadMasterScript(script));
             Assert.Equal(eResponseFlag.Connection_Fail, SPMIHostInterface.EstablishConnection());
             Assert.False(SPMIHostInterface.GetConnectionStatus());
             Assert.Equal(eCurrentState.Connection_Failed, SPMIHostInterface.GetCurrentState());
