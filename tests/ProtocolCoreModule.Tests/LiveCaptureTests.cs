@@ -87,6 +87,24 @@ public class LiveCaptureTests
     }
 
     [Fact]
+    public void AddedSlaveNodeReachesTheAnalyserWithItsInput()
+    {
+        Attach(true);
+        SPMIHostInterface.GetInstance();
+        Assert.Equal(eResponseFlag.Success, SPMIHostInterface.EstablishConnection());
+        SPMIHostInterface.ClearAllDevices();
+        int before = AnalyserEmulator.Instance.Received.Count;
+
+        Assert.Equal(eResponseFlag.Success, SPMIHostInterface.AddNode(eNodeType.SPMI_Slave, UsId: 0x7, GsId_0: 0x4, GsId_1: 0x9, pid: 0x3C));
+        var node = Assert.Single(SPMIHostInterface.GetDeviceList(eNodeType.SPMI_Slave));
+        var packet = Assert.Single(AnalyserEmulator.Instance.Received.Skip(before)).Skip(42).ToArray();
+        Assert.Equal(new byte[] { 0x11, 0x13, 0x00 }, packet.Take(3).ToArray());
+        Assert.Equal(node.NodeId, packet[4]);
+        // PID, MID low byte, MID high bits with USID, ExtPID, RevID, GSID 0 and 1.
+        Assert.Equal(new byte[] { 0x3C, 0x00, 0x07, 0x00, 0x00, 0x49 }, packet.Skip(23).Take(6).ToArray());
+    }
+
+    [Fact]
     public void TrayViewModelLinksCapturesAndKeepsItsSettings()
     {
         Attach(true);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using LibUsbDotNet.Emulation;
 using ProtocolCoreModule;
 using ProtocolCoreModule.Interface;
 using ProtocolCoreModule.Model;
@@ -136,9 +137,10 @@ public class ProtocolCoreModuleTests
         Assert.Equal(0x13, slavePackets[0][0]);
         Assert.Equal(9, slavePackets[0][4]);
 
-        var sent = new List<byte[]>();
-        DeviceConfiguration.OnCommandSendEventHandler record = list => sent.AddRange(list);
-        DeviceConfiguration.PublishModifiedDeviceConfig += record;
+        // The device packets reach the analyser stand-in through LiveModule, after the tray's 42-byte header.
+        SPMIHostInterface.GetInstance();
+        Assert.Equal(eResponseFlag.Success, SPMIHostInterface.EstablishConnection());
+        int before = AnalyserEmulator.Instance.Received.Count;
         try
         {
             DeviceConfiguration.ClearAllDevices();
@@ -148,6 +150,7 @@ public class ProtocolCoreModuleTests
             DeviceConfiguration.reSetSPMISlave();
             DeviceConfiguration.ChangeVoltageMethod(eVoltageLevel.low_speed);
             Assert.Equal(eResponseFlag.Success, DeviceConfiguration.removeDeviceMethod(slaveId));
+            var sent = AnalyserEmulator.Instance.Received.Skip(before).Select(p => p.Skip(42).ToArray()).ToList();
             Assert.Equal(new byte[] { 0x11, 0x11, 0x11, 0x04, 0x11 }, sent.Select(p => p[0]).ToArray());
             Assert.Equal(0x13, sent[1][1]);
             Assert.Equal(0x08, sent[3][22]);
@@ -156,7 +159,6 @@ public class ProtocolCoreModuleTests
         }
         finally
         {
-            DeviceConfiguration.PublishModifiedDeviceConfig -= record;
             DeviceConfiguration.ClearAllDevices();
         }
     }

@@ -26,11 +26,13 @@ public class LiveModule
     private readonly object m_DecodeLock = new object();
 
     /// <summary>
-    /// Opens the session with the capture service and listens on its callbacks.
+    /// Opens the session with the capture service and listens on its callbacks. The packets that
+    /// DeviceConfiguration publishes (nodes, resets, voltages) go to the analyser as exerciser packets.
     /// </summary>
     public void Connect()
     {
         Listen(true);
+        DeviceConfiguration.PublishModifiedDeviceConfig += SendExerciserPacket;
         CaptureService.Instance.Connect();
     }
 

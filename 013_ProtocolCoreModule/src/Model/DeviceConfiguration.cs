@@ -10,7 +10,7 @@ namespace ProtocolCoreModule.Model
     /// <summary>
     /// App-wide static device state. Every hardware command is sent by invoking
     /// PublishModifiedDeviceConfig without a null check, so a handler must be subscribed before any
-    /// add, remove, reset or voltage call.
+    /// add, remove, reset or voltage call; LiveModule.Connect subscribes the one that sends them.
     /// </summary>
     public static class DeviceConfiguration
     {
