@@ -264,10 +264,10 @@ public class ExtServerForm : TelneVoFormBase
         }
         else
         {
-            var split = new ToolStripSplitButton();
+            // A click on the button opens its menu.
+            var dropDown = new ToolStripDropDownButton();
 
-            split.ButtonClick += (_sender, _e) => button.PerformClick();
-            split.DropDownOpening += (_sender, _e) => button.MenuItems.ForEach(_menu => _menu.RaiseOpening());
+            dropDown.DropDownOpening += (_sender, _e) => button.MenuItems.ForEach(_menu => _menu.RaiseOpening());
 
             foreach (var menu in button.MenuItems)
             {
@@ -285,10 +285,10 @@ public class ExtServerForm : TelneVoFormBase
                 menu.Changed += syncMenu;
                 syncMenu(menu, EventArgs.Empty);
 
-                split.DropDownItems.Add(menuItem);
+                dropDown.DropDownItems.Add(menuItem);
             }
 
-            item = split;
+            item = dropDown;
         }
 
         EventHandler sync = (_sender, _e) =>

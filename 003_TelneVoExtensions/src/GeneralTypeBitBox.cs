@@ -14,7 +14,7 @@ namespace TelneVo.Extensions;
 /// <summary>
 /// A box of bits shown one per line: name, value and the value's meaning. A bit the box may write
 /// gets an editor (a check box for one bit, a list for described values, a number otherwise); an
-/// edit goes to the bit's buffer and reaches the device with Write.
+/// edit goes to the bit's buffer and reaches the device with Write or Write Burst.
 /// </summary>
 public class GeneralTypeBitBox : BitBox
 {
@@ -73,7 +73,8 @@ public class GeneralTypeBitBox : BitBox
 
         foreach (var bitTuple in BitTuples)
         {
-            var line = new BitLine(bitTuple, Writeable && bitTuple.Bits.All(_bit => _bit.Writeable));
+            var line = new BitLine(bitTuple, (Writeable && bitTuple.Bits.All(_bit => _bit.Writeable))
+                || (WriteBurstable && bitTuple.Bits.All(_bit => _bit.WriteBurstable)));
             line.ValueEdited += onBitLineValueEdited;
             ToolTip.SetToolTip(line.NameLabel, line.TipText);
 

@@ -110,7 +110,7 @@ public class RegisterPagesTests : IDisposable
         Assert.Contains("Maximum voltage alert | A", Shown(Box("Alert Threshold")));
         Page("Charger");
         Assert.Contains("Charger status 0 | 0x5A", Shown(Box("Charger Status")));
-        Assert.Contains("Charge current | 0x11", Shown(Box("Charger Settings")));
+        Assert.Contains("Charge current | 11 |", Shown(Box("Charger Settings")));
         Page("Interrupts");
         Assert.Contains("Charge | ● | 1", Shown(Box("Charger Interrupt Flags")));
         Assert.Empty(h.Unexpected);
@@ -139,7 +139,7 @@ public class RegisterPagesTests : IDisposable
         Click(Box("Charger Status"), "Read Burst");
         Assert.Contains("Charger status 0 | 0x77", Shown(Box("Charger Status")));
 
-        S("CHARGER")["CHG_CNFG_01"].IntValue = 0x3C;
+        All<TelneVo.Library.GUI.IntegerUpDown>(Box("Charger Settings")).First().Value = 0x3C;
         Click(Box("Charger Settings"), "Write Burst");
         Assert.Equal(0x3C, Dev(0xD2, 0x04));
         Assert.Empty(h.Unexpected);
@@ -181,7 +181,7 @@ public class RegisterPagesTests : IDisposable
         SetDev(0xD2, 0x04, 0x01);
         Click(header, "Read");
         Assert.Contains("Charger status 0 | 0x66", Shown(Box("Charger Status")));
-        Assert.Contains("Charge current | 0x01", Shown(Box("Charger Settings")));
+        Assert.Contains("Charge current | 1 | 1", Shown(Box("Charger Settings")));
 
         S("CHARGER")["CHG_CNFG_02"].IntValue = 0x2F;
         Click(header, "Write");
