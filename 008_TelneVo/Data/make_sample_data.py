@@ -129,6 +129,10 @@ SLAVES = [
       ("OPCODE_R", "0x51", "R", "", "", "", "", "Op code and response arguments")],
      [("OPCODE_W", "7:0", "OPCODE_W", "Op code to run", "", "", "", "", "", ""),
       ("OPCODE_R", "7:0", "OPCODE_R", "Op code answered", "", "", "", "", "", "")]),
+    # The load-current DAC of the MD03 channel (Tools > Load Control): the code is a word at 0x0000.
+    ("MD03", "NAME=MD03; ADDR=20; WORDBYTE=2; REGADDRBYTE=2",
+     [("DAC_CODE", "0x0000", "RW", "0x0000", "", "", "", "Load current DAC code")],
+     [("DAC_CODE", "15:0", "CODE", "DAC code", "", "", "", "", "", "")]),
     # The SPMI slave that Device > Connect via SPMI registers (CMod Advanced UI, SPMI page).
     ("PMIC", "NAME=PMIC; BUS=SPMI; SPMIADDR=4",
      [("PMIC_ID", "0x00", "R", "0x5A", "", "", "", "Device ID"),

@@ -1,4 +1,5 @@
 using TelneVo.Cmod;
+using TelneVo.Data;
 using TelneVo.Library;
 
 namespace TelneVo.Devices;
@@ -9,12 +10,14 @@ namespace TelneVo.Devices;
 public static class Device
 {
     /// <summary>
-    /// Opens the device that name gives by its 8-bit I2C address, e.g. "0xAE". Nothing is sent to
-    /// the bus, so a device may be opened before the command module connects.
+    /// Opens the device that name gives: a slave of the data file by its name, e.g. "MD03", or an
+    /// 8-bit I2C address, e.g. "0xAE". Nothing is sent to the bus, so a device may be opened
+    /// before the command module connects.
     /// </summary>
     public static Driver Open(CmodComm cmodComm, string name)
     {
-        return new Driver(cmodComm, name.Trim(), name.ConvertSigned());
+        var slave = ProgramData.Current.Device.Slave(name.Trim());
+        return new Driver(cmodComm, name.Trim(), slave != null ? slave.Address : name.ConvertSigned());
     }
 
     /// <summary>

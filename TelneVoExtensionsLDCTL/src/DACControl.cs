@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
 using System.Windows.Forms;
+using TelneVo.Devices;
 using TelneVo.Library;
 using TelneVo.Library.GUI;
 using GroupBox = TelneVo.Library.GUI.GroupBox;
@@ -14,7 +15,8 @@ namespace TelneVo.Extensions.LDCTL;
 /// <summary>
 /// The load-current DAC of one channel: its calibration (Ciout, gain and offset error codes, with
 /// Load and Save buttons that a subclass fills) and its load control algorithms. The DAC code of a
-/// current follows "Code = Ciout * I[A] / Gain - Offset". Settings come from the channel's and the
+/// current follows "Code = Ciout * I[A] / Gain - Offset"; a load current the user sets goes to the
+/// channel's device as that code, a word at command address 0. Settings come from the channel's and the
 /// global configs; I_MIN, I_MAX and I_DEFAULT are in amps, I_COEFF gives the track bar steps per
 /// mA and I_FLOATING the numeric format of the currents.
 /// </summary>
@@ -23,6 +25,7 @@ public abstract class DACControl : ExtUserControlBase
 {
     private readonly Dictionary<string, object> m_Configs = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
     private readonly List<LoadControlAlgo> m_LoadControlAlgos = new List<LoadControlAlgo>();
+    private readonly Driver m_DACDevDriver;
 
     private int m_CioutDec;
     private int m_GainHex;
@@ -61,6 +64,7 @@ public abstract class DACControl : ExtUserControlBase
     protected DACControl(string name, IEnumerable<KeyValuePair<string, object>> configs)
     {
         this.Name = name;
+        m_DACDevDriver = Device.Open(CmodComm, name);
 
         foreach (var config in configs)
         {
@@ -84,6 +88,7 @@ public abstract class DACControl : ExtUserControlBase
         if (Configs.ContainsKey("I_DEFAULT")) algo.LoadCurrent_mA = TranslateConfig("I_DEFAULT").ConvertSignedOrDouble() * 1000;
         algo.UpdateHTrackBar();
         algo.EnableChecked += algo_EnableChecked;
+        algo.LoadCurrentChanged += algo_LoadCurrentChanged;
 
         m_LoadControlAlgos.Add(algo);
         m_PanelMain.Controls.Add(algo);
@@ -416,6 +421,22 @@ public abstract class DACControl : ExtUserControlBase
         catch (Exception ex)
         {
             ErrMsgBox.Show(this.FindForm(), ex, "Enable", TelneVoFontType.ResultsSmall);
+        }
+    }
+
+    private void algo_LoadCurrentChanged(object sender, EventArgs e)
+    {
+        try
+        {
+            var current_A = ((LoadControlAlgo)sender).LoadCurrent_mA / 1000;
+            var code = (int)Math.Round(m_CioutDec * current_A / GainCodeToValue(m_GainHex) - OfstCodeToValue(m_OfstHex));
+
+            Driver.AssertConnected(m_DACDevDriver, this.Name, null);
+            m_DACDevDriver.WriteWord((ushort)code);
+        }
+        catch (Exception ex)
+        {
+            ErrMsgBox.Show(this.FindForm(), ex, "Load current", TelneVoFontType.ResultsSmall);
         }
     }
 }

@@ -48,6 +48,11 @@ public class LoadControlAlgo : TelneVoUserControlBase
     /// </summary>
     internal event EventHandler EnableChecked;
 
+    /// <summary>
+    /// Raised when the user moves the track bar to a load current.
+    /// </summary>
+    internal event EventHandler LoadCurrentChanged;
+
     public LoadControlAlgo(string title)
     {
         m_GroupBox.Text = title;
@@ -251,6 +256,7 @@ public class LoadControlAlgo : TelneVoUserControlBase
     {
         m_LoadCurrent_mA = m_HTrackBar.Value / m_Coeff;
         m_LabelLoadCurrent.Text = "Load current: " + format(m_LoadCurrent_mA) + " mA";
+        LoadCurrentChanged?.Invoke(this, EventArgs.Empty);
     }
 
     private void m_CheckBoxEnable_CheckedChanged(object sender, EventArgs e)

@@ -18,7 +18,7 @@ namespace TelneVo.Tests;
 /// <summary>
 /// The jobs of the MD03 load-control channel as the program runs them: the sample data file
 /// loaded, the LDCTL tool client created and shown, the FTDI stand-in connected with a
-/// calibration EEPROM at 0xAE.
+/// calibration EEPROM at 0xAE and the channel's DAC (slave MD03) at 0x20.
 /// </summary>
 public class LoadControlTests : IDisposable
 {
@@ -30,7 +30,7 @@ public class LoadControlTests : IDisposable
     public LoadControlTests()
     {
         var path = Path.Combine(Path.GetTempPath(), "telnevo-ldctl-tests-device.txt");
-        File.WriteAllLines(path, new[] { "I2C AE ADDR16 0700=00 0701=03 0704=01 0705=02 0708=FF 0709=FE 070C=01 070D=08" });
+        File.WriteAllLines(path, new[] { "I2C AE ADDR16 0700=00 0701=03 0704=01 0705=02 0708=FF 0709=FE 070C=01 070D=08", "I2C 20 ADDR16" });
         Environment.SetEnvironmentVariable("TELNEVO_DEVICE_FILE", path);
         new AppData(new string[0]);
 
@@ -38,6 +38,7 @@ public class LoadControlTests : IDisposable
         {
             loader.OpenDataFile(DataFileDescriptor.MatchType("DAT"), SamplePath);
             ProgramData.Current.Initialize(loader.HeaderTable);
+            ProgramData.Current.Device.AddSlaves(loader.CreateSlaves(ProgramData.Current.Header.SlaveDescriptions));
             ProgramData.Current.ImportExtUIData(loader.ExtUIDataTables);
         }
 
@@ -90,9 +91,9 @@ public class LoadControlTests : IDisposable
         All(m_DAC).OfType<Button>().Single(_button => _button.Text == text).PerformClick();
     }
 
-    static int Word(int address)
+    static int Word(int address, string device = "0xAE")
     {
-        var driver = Device.Open(CmodComm.Current, "0xAE");
+        var driver = Device.Open(CmodComm.Current, device);
         driver.CommandAddress = address;
         return driver.ReadWord();
     }
@@ -128,6 +129,19 @@ public class LoadControlTests : IDisposable
         Assert.Equal(10, m_Algo.MaxCurrent_mA);
         Assert.Equal(0x0102, m_DAC.GainHex);
         Assert.Equal(0x0003, m_DAC.OfstHex);
+    }
+
+    [Fact]
+    public void SetLoadCurrent_WritesTheCodeOfTheCalibrationToTheDAC()
+    {
+        Connect();
+        All(m_Algo).OfType<LookAndFeel.ADICheckBox>().Single().Checked = true;         // gain 0x0102, offset 0x0003 loaded
+        var bar = All(m_Algo).OfType<TrackBar>().Single();
+        bar.Value = 5000;                                               // 5 mA, 1000 steps per mA
+        typeof(TrackBar).GetMethod("OnScroll", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(bar, new object[] { EventArgs.Empty });
+
+        // Code = Ciout * I[A] / Gain - Offset
+        Assert.Equal((int)Math.Round(498002 * 0.005 / (0x0102 / 256.0) - 0x0003 / 256.0), Word(0x0000, "MD03"));
     }
 
     [Fact]
