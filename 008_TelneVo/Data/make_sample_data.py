@@ -8,7 +8,7 @@ from xml.sax.saxutils import escape, quoteattr
 KV = ["KEY", "VALUE"]
 REG = ["NAME", "ADDRESS", "ACCESSTYPE", "RESETVALUE", "RESETABLE", "INVISIBLE", "TYPE", "FUNCTION", "PAGING"]
 BIT = ["REGISTER", "BIT", "NAME", "DESCRIPTION", "ACCESSTYPE", "RESETABLE", "SIGNBIT", "TIP", "TYPE", "VALUES",
-       "GROUP", "GAUGE_BIND", "TIMETO_LABEL_BIND"]
+       "GROUP", "GAUGE_BIND", "TIMETO_LABEL_BIND", "TEMP", "DOMAIN"]
 
 # ModelGauge (010) registers of the fuel gauge: (name, address, group, bit name, values formula, signed,
 # GAUGE_BIND, TIMETO_LABEL_BIND). VALUES "=formula [unit]": X is the raw value, RSENSE and TASKPERIOD
@@ -38,6 +38,8 @@ MG_REGS = [
     ("TAlrtTh", 0x1F, "ALERT", "TALRT", "=X [degC]", "TRUE", "", ""),
     ("SmartChgCfg", 0x21, "SMARTCHG", "SMARTCHG", "", "", "", ""),
     ("JEITACfg", 0x22, "JEITA", "JEITA", "", "", "", ""),
+    ("RComp0", 0x23, "CONFIG", "RCOMP0", "", "", "", ""),
+    ("TempCo", 0x24, "CONFIG", "TEMPCO", "", "", "", ""),
     ("MdlLock1", 0x40, "", "MDLLOCK1", "", "", "", ""),
     ("MdlLock2", 0x41, "", "MDLLOCK2", "", "", "", ""),
 ] + [("MODEL%02X" % i, 0x30 + i, "", "MODEL%02X" % i, "", "", "", "") for i in range(16)]
@@ -47,6 +49,22 @@ MG_FLAG_REGS = [
     ("Config2", 0x18, "CONFIG", [("6", "dPAcc"), ("5", "LdMdl")]),
     ("HibCfg", 0x19, "CONFIG", [("7", "EnHib"), ("6:0", "HibTime")]),
     ("FStat", 0x1E, "STATUS", [("0", "DNR"), ("1", "HibStat"), ("2", "BatDisOC")]),
+]
+# Registers the JEITA and Smart Charging charts are drawn from: (name, address, group, values formula, signed,
+# TEMP, DOMAIN). TEMP is a limit "T1".."T4" or a zone "T1~T2".."T3~T4" (JEITAPage); DOMAIN is "[n, SOC]" or
+# "[n, CC]" (SmartChargingPage).
+MG_CHART_REGS = [
+    ("JEITAT1", 0x25, "JEITA", "=X [degC]", "TRUE", "T1", ""),
+    ("JEITAT2", 0x26, "JEITA", "=X [degC]", "TRUE", "T2", ""),
+    ("JEITAT3", 0x27, "JEITA", "=X [degC]", "TRUE", "T3", ""),
+    ("JEITAT4", 0x28, "JEITA", "=X [degC]", "TRUE", "T4", ""),
+    ("JEITACool", 0x29, "JEITA", "=X [%]", "", "T1~T2", ""),
+    ("JEITARoom", 0x2A, "JEITA", "=X [%]", "", "T2~T3", ""),
+    ("JEITAHot", 0x2B, "JEITA", "=X [%]", "", "T3~T4", ""),
+    ("SmartChgSOC0", 0x2C, "SMARTCHG", "=X [%]", "", "", "[0, SOC]"),
+    ("SmartChgCC0", 0x2D, "SMARTCHG", "=X*10 [mA]", "", "", "[0, CC]"),
+    ("SmartChgSOC1", 0x2E, "SMARTCHG", "=X [%]", "", "", "[1, SOC]"),
+    ("SmartChgCC1", 0x2F, "SMARTCHG", "=X*10 [mA]", "", "", "[1, CC]"),
 ]
 MG_NV = ["NVCFG0", "NVCFG1", "nRComp0", "nTempCo", "nRelaxCFG", "nIAvgEmpty", "nVEmpty", "nDesignCap", "nFullSOCThr", "nNVCfg2"]
 
@@ -59,7 +77,8 @@ SLAVES = [
       ("TESTREG", "0x04", "RW", "0x00", "", "TRUE", "", "Factory test"),
       ("OLDREG", "0x05", "RW", "0x00", "", "", "DEPRECATED", "Replaced by CONFIG")] +
      [(n, "0x%02X" % a, "RW", "", "", "", "", n) for n, a, _, _, _, _, _, _ in MG_REGS] +
-     [(n, "0x%02X" % a, "RW", "", "", "", "", n) for n, a, _, _ in MG_FLAG_REGS],
+     [(n, "0x%02X" % a, "RW", "", "", "", "", n) for n, a, _, _ in MG_FLAG_REGS] +
+     [(n, "0x%02X" % a, "RW", "", "", "", "", n) for n, a, _, _, _, _, _ in MG_CHART_REGS],
      [("STATUS", "1", "POR", "Power-on reset", "", "", "", "Set after a power-on reset", "", "0=No reset, 1=Reset"),
       ("STATUS", "3", "BST", "Battery status", "", "", "", "", "", "0=Present, 1=Absent"),
       ("VALRTTH", "7:4", "VMAX", "Maximum voltage alert", "", "TRUE", "", "", "", ""),
@@ -73,7 +92,9 @@ SLAVES = [
       ("OLDREG", "0", "OLD", "Old enable", "", "", "", "", "", "")] +
      [(n, "7:0", b, n, "", "", sign, "", "", values, group, gauge, timeto)
       for n, _, group, b, values, sign, gauge, timeto in MG_REGS] +
-     [(n, pos, b, b, "", "", "", "", "", "", group, "", "") for n, _, group, bits in MG_FLAG_REGS for pos, b in bits]),
+     [(n, pos, b, b, "", "", "", "", "", "", group, "", "") for n, _, group, bits in MG_FLAG_REGS for pos, b in bits] +
+     [(n, "7:0", n.upper(), n, "", "", sign, "", "", values, group, "", "", temp, domain)
+      for n, _, group, values, sign, temp, domain in MG_CHART_REGS]),
     ("FG-NV", "NAME=FG-NV; ADDR=16; BURSTWR=FALSE",
      [("NVCFG0", "0x00", "RW", "0x01", "TRUE", "", "", "NV configuration 0"),
       ("NVCFG1", "0x01", "RW", "0x00", "TRUE", "", "", "NV configuration 1")] +
@@ -190,7 +211,7 @@ TABLES += [
         ("DEVICE", "[POR_BIT=[STATUS.POR, 1], DNR_BIT=[FStat.DNR, 1], HIB_EN_BIT=[HibCfg.EnHib, 1], "
                    "HIB_STS_BIT=[FStat.HibStat, 1], MDL_REFRESH_BIT=[ModelCfg.Refresh, 1], "
                    "DPACC_BIT=[Config2.dPAcc, 1], BAT_DIS_OC_BIT=[FStat.BatDisOC, 1]]"),
-        ("LDMDL_CONFIG", "[ALIAS=[RCOMP0=nRComp0, TEMPCO=nTempCo], UNLOCK=[MdlLock1=0x59, MdlLock2=0xC4], "
+        ("LDMDL_CONFIG", "[ALIAS=[RCOMP0=RComp0, TEMPCO=TempCo], UNLOCK=[MdlLock1=0x59, MdlLock2=0xC4], "
                          "LOCK=[MdlLock1=0x00, MdlLock2=0x00], REWRITE=[RepCap], "
                          "DATA_ROW=[MODEL00--MODEL07, MODEL08--MODEL0F]]")]),
     ("EXTUI@UICMICOM", KV, [("ID", "UICMICOM"), ("NAME", "UIC MICOM"), ("VERSION", "1.0"), ("SLAVE", "UIC"),

@@ -58,15 +58,17 @@ namespace TelneVo.Extensions.ModelGauge
             this.m_TempBits.SetValues(tempBits, true);
 
             this.handleBindedBitValueChanged(this.m_TempBits, this.AxisX);
+            this.m_TempBits.Values.AddValueChangedListener(this.onTempBitValueChanged);
         }
 
         public void BindDataBits(IEnumerable<KeyValuePair<string, Bit>> dataBits)
         {
-            this.m_DataBits.Values.RemoveValueChangedListener(this.onTempBitValueChanged);
+            this.m_DataBits.Values.RemoveValueChangedListener(this.onDataBitValueChanged);
             this.m_DataBits.Clear();
             this.m_DataBits.SetValues(dataBits, true);
 
             this.handleBindedBitValueChanged(this.m_DataBits, this.AxisY);
+            this.m_DataBits.Values.AddValueChangedListener(this.onDataBitValueChanged);
         }
 
         protected override void Dispose(bool disposing)
@@ -76,7 +78,7 @@ namespace TelneVo.Extensions.ModelGauge
             {
                 this.m_TempBits.Values.RemoveValueChangedListener(this.onTempBitValueChanged);
                 this.m_TempBits.Clear();
-                this.m_DataBits.Values.RemoveValueChangedListener(this.onTempBitValueChanged);
+                this.m_DataBits.Values.RemoveValueChangedListener(this.onDataBitValueChanged);
                 this.m_DataBits.Clear();
             }
         }

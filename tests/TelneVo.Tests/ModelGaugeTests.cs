@@ -105,6 +105,18 @@ public class ModelGaugeTests : IDisposable
     }
 
     [Fact]
+    public void Read_JEITAChartLimitsFollowTheDevice()
+    {
+        Open();
+        // JEITAT1..JEITAT4 (0x25..0x28): -5, 15, 40 and 60 degC.
+        CmodComm.Current.I2CWriteBytes(Gauge, new byte[] { 0x25, 0xFB, 0x0F, 0x28, 0x3C });
+        ClickReadAndWait();
+
+        var chart = Field<JEITABarChart>(Field<JEITAPage>(m_Client, "m_JEITAPage"), "m_BarChart");
+        Assert.Equal(new[] { -5.0, 15, 40, 60 }, new[] { "T1", "T2", "T3", "T4" }.Select(_t => chart.AxisX.Data[_t].Value));
+    }
+
+    [Fact]
     public void ContinuousRead_LogsRowsAtItsPeriod_AndSnapshotWritesCsv()
     {
         Open();
