@@ -16,8 +16,9 @@ public static class Device
     /// </summary>
     public static Driver Open(CmodComm cmodComm, string name)
     {
-        var slave = ProgramData.Current.Device.Slave(name.Trim());
-        return new Driver(cmodComm, name.Trim(), slave != null ? slave.Address : name.ConvertSigned());
+        name = name.Trim();
+        var slave = ProgramData.Current.Device.Slave(name);
+        return new Driver(cmodComm, name, slave != null ? slave.Address : name.ConvertSigned());
     }
 
     /// <summary>

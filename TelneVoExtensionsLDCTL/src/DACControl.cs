@@ -16,9 +16,9 @@ namespace TelneVo.Extensions.LDCTL;
 /// The load-current DAC of one channel: its calibration (Ciout, gain and offset error codes, with
 /// Load and Save buttons that a subclass fills) and its load control algorithms. The DAC code of a
 /// current follows "Code = Ciout * I[A] / Gain - Offset"; a load current the user sets goes to the
-/// channel's device as that code, a word at command address 0. Settings come from the channel's and the
-/// global configs; I_MIN, I_MAX and I_DEFAULT are in amps, I_COEFF gives the track bar steps per
-/// mA and I_FLOATING the numeric format of the currents.
+/// channel's device as that code, a word at command address 0. Settings come from the channel's
+/// and the global configs; I_MIN, I_MAX and I_DEFAULT are in amps, I_COEFF gives the track bar
+/// steps per mA and I_FLOATING the numeric format of the currents.
 /// </summary>
 [ToolboxItem(false)]
 public abstract class DACControl : ExtUserControlBase
