@@ -364,8 +364,8 @@ namespace TelneVo.Cmod
             }
 
             // On a little-endian host GetBytes emits each word low byte first. Word 0x1234 becomes
-            // 34 12 when IsLittleEndian is false and 12 34 when it is true.
-            if (!HWInfo.IsLittleEndian)
+            // 34 12 when IsLittleEndian is true and 12 34 when it is false.
+            if (HWInfo.IsLittleEndian)
                 return memContents.SelectMany(_x => BitConverter.GetBytes(_x)).Take(numOfBytes).ToArray();
             else
                 return memContents.SelectMany(_x => BitConverter.GetBytes(_x).Reverse()).Take(numOfBytes).ToArray();
@@ -514,7 +514,7 @@ namespace TelneVo.Cmod
             if (verify)
             {
                 byte[] oldData;
-                NVMEMRead(newAddr, HWInfo.MemoryPageWordLength, out oldData);
+                NVMEMRead(newAddr, data.Length, out oldData);
                 if (!oldData.SequenceEqual(data))
                     throw Exceptions.New<System.IO.IOException>();
             }
@@ -524,7 +524,7 @@ namespace TelneVo.Cmod
 
         /// <summary>
         /// Builds the new page image: the old contents before offset, then data, then the old
-        /// contents after the inserted bytes, cut to MemoryPageWordLength. data may run past the
+        /// contents after the inserted bytes, cut to NVMEMPageByteLength. data may run past the
         /// page end; Take clips the surplus.
         /// </summary>
         private byte[] eraseAndWriteNVMEMPageBuf(int page, IEnumerable<byte> data, int offset)
@@ -535,12 +535,12 @@ namespace TelneVo.Cmod
 
             // The current page is read first so that bytes outside the caller's range are written
             // back unchanged.
-            NVMEMRead(oldAddr, HWInfo.MemoryPageWordLength, out oldData);
+            NVMEMRead(oldAddr, NVMEMPageByteLength, out oldData);
 
             return oldData.Take(offset)
                           .Concat(data)
                           .Concat(oldData.Skip((offset + data.Count()).LimitMax(oldData.Length)))
-                          .Take((int)HWInfo.MemoryPageWordLength)
+                          .Take(NVMEMPageByteLength)
                           .ToArray();
         }
 
@@ -558,23 +558,23 @@ namespace TelneVo.Cmod
             /// Find boundary address of first page and last page for the erasing and programming.
             var firstPage = wordAddr.DivRoundDown(HWInfo.MemoryPageWordLength);
             // Page indices round down and are inclusive; the loop visits lastPage too.
-            var lastPage = (wordAddr + data.Length - 1).DivRoundDown(HWInfo.MemoryPageWordLength);
+            var lastPage = (wordAddr + data.Length.DivRoundUp(HWInfo.MemoryWordByteLength) - 1).DivRoundDown(HWInfo.MemoryPageWordLength);
 
             /// Calculate the buffer size to be written from the first page user required.
-            var offset = wordAddr - firstPage * HWInfo.MemoryPageWordLength;
+            var offset = 0;
 
             /// Walk through each page.
             for (var _p = firstPage; _p <= lastPage; _p++)
             {
                 /// Consider if we need to use user's data or original sector data to be written.
                 var pageAddr = _p * HWInfo.MemoryPageWordLength;
-                var pageOffset = wordAddr + offset - pageAddr;
+                var pageOffset = (wordAddr - pageAddr) * HWInfo.MemoryWordByteLength + offset;
                 // Each page is read, merged, erased, written and verified before the next one
                 // starts. An exception stops the walk with the earlier pages already rewritten.
                 var writes = eraseAndWriteNVMEMPageBuf(_p, data.Skip(offset), pageOffset);
 
                 /// Increament the buffer offset pointer.
-                offset += (data.Length - offset).LimitMax(HWInfo.MemoryPageWordLength - pageOffset);
+                offset += (data.Length - offset).LimitMax(NVMEMPageByteLength - pageOffset);
 
                 /// Erase the current page, and write array with modified data buffer.
                 eraseAndWriteNVMEMPage(_p, writes);
