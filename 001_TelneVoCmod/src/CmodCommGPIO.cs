@@ -211,7 +211,8 @@ namespace TelneVo.Cmod
 
                 selectCmodPinBank(bank);
 
-                CmodCommLib.PinWrite((int)pin, state);
+                if (!CmodCommLib.PinWrite((int)pin, state))
+                    throw Exceptions.New<System.IO.IOException>("Cannot write GPIO pin {0}.", pin);
             }
         }
 
