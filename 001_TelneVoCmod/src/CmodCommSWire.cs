@@ -97,6 +97,8 @@ namespace TelneVo.Cmod
             // Up to three attempts; each failure is logged and retried.
             for (int j = 0; j < 3; j++)
             {
+                pSeq.Clear();
+                p = 0;
                 foreach (var _pulse in assertion.Concat(deassertion))
                 {
                     // Each record entry is ScriptRecord, the script offset p, then the step's two
