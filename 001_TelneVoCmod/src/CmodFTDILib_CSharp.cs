@@ -341,6 +341,7 @@ namespace TelneVo.Cmod
         /// </summary>
         public void Connect(CMOD cmod, uint portIndex)
         {
+            bool opened = false;
             try
             {
                 if (cmod == CMOD.FTDIMPSSE)
@@ -359,6 +360,7 @@ namespace TelneVo.Cmod
                     {
                         throw Exceptions.CMODNotAvailException;
                     }
+                    opened = true;
                     // The clock comes from the cached I2CSpeedHZ. A speed chosen through I2CSpeed
                     // while disconnected is applied here, on connect.
                     FTDIDatalink.Init_MPSSE_I2C(I2CSpeedHZ);
@@ -366,6 +368,10 @@ namespace TelneVo.Cmod
             }
             catch (Exception ex)
             {
+                if (opened)
+                {
+                    FTDIDatalink.FTDIDisconnect();
+                }
                 FTDIDatalink = null;
                 throw ex;
             }
