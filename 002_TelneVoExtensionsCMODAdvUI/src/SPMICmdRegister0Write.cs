@@ -4,8 +4,8 @@ using System.Windows.Forms;
 namespace TelneVo.Extensions.CMODAdvUI
 {
     /// <summary>
-    /// Writes register 0 of the device at Address. Args take only addr because the register is
-    /// fixed.
+    /// Writes register 0 of the device at Address. Args take addr and the data to write; the
+    /// register itself is fixed.
     /// </summary>
     internal class SPMICmdRegister0Write : SPMIGeneralCommand
     {
@@ -20,14 +20,14 @@ namespace TelneVo.Extensions.CMODAdvUI
         {
             get
             {
-                return "addr";
+                return "addr,data7";
             }
         }
         public override string Output
         {
             get
             {
-                return "data7";
+                return null;
             }
         }
 

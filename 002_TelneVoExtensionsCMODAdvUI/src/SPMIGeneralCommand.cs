@@ -57,6 +57,7 @@ namespace TelneVo.Extensions.CMODAdvUI {
                     return SyntaxTool.HexStringPrefixed0x(Address, 4);
                 case "cmd":
                     return SyntaxTool.ByteArrayToString(Command);
+                case "data7":
                 case "data8":
                     // An empty or unreadable Tx data field leaves no byte to show.
                     return TxData.NullOrEmpty() ? "" : SyntaxTool.HexStringPrefixed0x(TxData[0]);
