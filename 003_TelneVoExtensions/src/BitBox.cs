@@ -522,6 +522,9 @@ namespace TelneVo.Extensions
         /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
         protected override void Dispose(bool disposing)
         {
+            if (disposing) {
+                this.Bits.RemoveValueChangedListener(this.onBitValueChanged);
+            }
             if (disposing && this.components != null) {
                 this.components.Dispose();
             }
