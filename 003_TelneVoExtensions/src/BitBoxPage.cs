@@ -64,7 +64,7 @@ namespace TelneVo.Extensions
 
         protected override void OnWriteClick(object sender, EventArgs e)
         {
-            Bit[] bits = LayoutTab.VisibleBitBoxes.CollectBits().ToArray();
+            Bit[] bits = LayoutTab.VisibleBitBoxes.GeneralType().CollectBits().ToArray();
 
             using (DisposableFlag valueChangedFlag = bits.ValueChangedEventTap().GetOneTimeFlag(null))
                 try
@@ -90,7 +90,7 @@ namespace TelneVo.Extensions
 
         protected override void OnResetClick(object sender, EventArgs e)
         {
-            Bit[] bits = LayoutTab.VisibleBitBoxes.CollectBits().ToArray();
+            Bit[] bits = LayoutTab.VisibleBitBoxes.GeneralType().CollectBits().ToArray();
 
             using (DisposableFlag valueChangedFlag = bits.ValueChangedEventTap().GetOneTimeFlag(null))
                 try
