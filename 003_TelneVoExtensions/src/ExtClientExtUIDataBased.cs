@@ -43,7 +43,7 @@ namespace TelneVo.Extensions
             // one entry does.
             ExtUIData = base.ProgramData.SearchExtUIData("@" + id + "$").Values().SingleOrDefault();
 
-            return true;
+            return ExtUIData != null;
         }
     }
 }
