@@ -15,7 +15,7 @@ namespace TelneVo.Extensions
   {
     //---------------
 
-    private InterruptBitControl[] m_BitControls;
+    private InterruptBitControl[] m_BitControls = new InterruptBitControl[0];
     private ADIButton m_ButtonMaskAll   = new ADIButton ();
     private ADIButton m_ButtonUnmaskAll = new ADIButton ();
     private List<InterruptBitTuple> m_IntBitTuples = new List<InterruptBitTuple>();
@@ -143,7 +143,7 @@ namespace TelneVo.Extensions
 
     protected void InstallBitsPanel ()
     {
-      // With no flags, no panel is built and m_BitControls stays unset.
+      // With no flags, no panel is built and m_BitControls stays empty.
       if (m_IntBitTuples.NullOrEmpty())
         return;
 
