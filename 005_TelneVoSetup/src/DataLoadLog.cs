@@ -104,12 +104,12 @@ namespace TelneVo.Setup
         {
             // The caller's arguments are applied first, then the time is appended, e.g. "Load
             // sheet @ 1520ms".
-            DebugLine(MyString.Format(format, args) + " @ {0}ms", stopwatch.ElapsedMilliseconds);
+            DebugLine("{0} @ {1}ms", MyString.Format(format, args), stopwatch.ElapsedMilliseconds);
         }
 
         public void ElapsedTime(Stopwatch stopwatch, string format, params object[] args)
         {
-            DebugLine(MyString.Format(format, args) + " (elapsed time: {0}ms)", stopwatch.ElapsedMilliseconds);
+            DebugLine("{0} (elapsed time: {1}ms)", MyString.Format(format, args), stopwatch.ElapsedMilliseconds);
             // Restarting after logging makes the next call report only the time since this one.
             stopwatch.Restart();
         }
