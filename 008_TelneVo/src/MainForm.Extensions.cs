@@ -239,7 +239,7 @@ namespace TelneVo
                 clients = new ExtClient[] { ExtClients_CreateClient(ExtensionManager.ExplorerModeClientID) };
             }
 
-            ExtClients_SetupMain(clients.ToArray());
+            ExtClients_SetupMain(clients.NotNull().ToArray());
         }
 
         /// <summary>
