@@ -795,7 +795,7 @@ namespace MeldaVia.FT232HMPSSED
 
         /// <summary>
         /// Addresses slaveAddress for reading, checks its acknowledge, then clocks one NAKed byte
-        /// before the stop.
+        /// before the stop and fetches it into ReadBuffer[0].
         /// </summary>
         bool I2C_AlertRespons(UInt16 I2C_Addr, byte addrlen, UInt16 bytes2read)
         {
@@ -812,6 +812,8 @@ namespace MeldaVia.FT232HMPSSED
             // Read Null
             ftIIC_Read_Byte(0xFF);
             ftIIC_Set_Stop();
+            ftIIC_CMD_byte_rcv(1);
+            ReadBuffer[0] = ftInputBuffer[0];
             return (result);
         }
 
