@@ -52,9 +52,11 @@ namespace TelneVo.Extensions.ModelGauge
             m_TableLayoutPanelTop.BackColor = System.Drawing.Color.White;
             m_TableLayoutPanelTop.ColumnCount = 3;
             m_TableLayoutPanelTop.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 51F));
+            m_TableLayoutPanelTop.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 51F));
             m_TableLayoutPanelTop.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
             m_TableLayoutPanelTop.Controls.Add(m_ButtonLoad, 0, 0);
-            m_TableLayoutPanelTop.Controls.Add(m_TextBoxIniPath, 1, 0);
+            m_TableLayoutPanelTop.Controls.Add(m_ButtonVerify, 1, 0);
+            m_TableLayoutPanelTop.Controls.Add(m_TextBoxIniPath, 2, 0);
             m_TableLayoutPanelTop.Dock = DockStyle.Fill;
             m_TableLayoutPanelTop.Location = new System.Drawing.Point(0, 0);
             m_TableLayoutPanelTop.Margin = new Padding(0);
