@@ -41,6 +41,8 @@ namespace TelneVo.Extensions.ModelGauge
 
             s_ModelDataUnlockCommands = new RegisterValuePairList<int>(loadCommandRegisterValuePairs("UNLOCK").ToArray());
             s_ModelDataLockCommands = new RegisterValuePairList<int>(loadCommandRegisterValuePairs("LOCK").ToArray());
+            s_ModelDataUnlocked.StatusChanged -= onModelDataUnlockedStatusChanged;
+            s_ModelDataUnlocked.StatusChanged += onModelDataUnlockedStatusChanged;
 
             s_RewritingRegisters = loadRewritingRegisters("REWRITE").ToArray();
             s_ModelDataRegisters = loadModelDataRegisters("DATA_ROW").ToArray();
