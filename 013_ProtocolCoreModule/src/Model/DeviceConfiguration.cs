@@ -91,9 +91,13 @@ namespace ProtocolCoreModule.Model
                             {
                                 return eResponseFlag.Device_Err_Max;
                             }
-                            // External masters are numbered 17 plus the number of external masters
-                            // already listed. For example, the first gets 17 and the second 18.
-                            nodeCount = Convert.ToByte(masterNodeList.Where(obj => obj.DeviceType == eDeviceType.External).Count() + 17);
+                            // External masters get the lowest id from 17 upward that no listed
+                            // master uses. For example, the first gets 17 and the second 18.
+                            nodeCount = 17;
+                            while (masterNodeList.Any(obj => obj.NodeId == nodeCount))
+                            {
+                                nodeCount++;
+                            }
                             NodeDetail.NodeId = nodeCount;
                         }
                         CurrentMaster = 0;
@@ -202,14 +206,20 @@ namespace ProtocolCoreModule.Model
                 mastercount = masterNodeList.Count;
                 SlaveCount = slaveNodeList.Count;
                 SessionConfiguration.GetMSCount(ref mastercount, ref SlaveCount);
-                // The remaining slaves are renumbered 1, 2, 3 in list order and no command is
-                // published for the new ids. For example, slaves 1, 9 and 10 with 1 removed become
-                // 1 and 2.
+                // The remaining slaves are renumbered in list order, internal ones from 1 and
+                // external ones from 9, and each changed node is removed and re-added on the
+                // hardware. For example, slaves 1, 2 and 9 with 1 removed become 1 and 9.
                 int nCount = 1;
+                int eCount = 9;
                 foreach (var slave in slaveNodeList)
                 {
-                    slave.NodeId = Convert.ToByte(nCount);
-                    nCount++;
+                    byte newId = Convert.ToByte(slave.DeviceType == eDeviceType.Internal ? nCount++ : eCount++);
+                    if (slave.NodeId != newId)
+                    {
+                        PublishModifiedDeviceConfig(new List<byte[]> { HardwareFactoryConverter.GetRemoveNodeBytes(slave) });
+                        slave.NodeId = newId;
+                        PublishModifiedDeviceConfig(new List<byte[]> { HardwareFactoryConverter.GetAddNodeBytes(slave) });
+                    }
                 }
                 return eResponseFlag.Success;
             }
