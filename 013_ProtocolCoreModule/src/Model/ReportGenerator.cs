@@ -138,10 +138,10 @@ namespace ProtocolCoreModule.Model
             FileStream stream = null;
             try
             {
-                // FileMode.Create creates the file or truncates it to zero length, so a successful
-                // probe leaves an empty file at path before the index checks run. Only IOException
-                // counts as locked; other exceptions propagate.
-                stream = file.Open(FileMode.Create, FileAccess.Write, FileShare.None);
+                // FileMode.OpenOrCreate opens an existing file without truncating it, or creates an
+                // empty file at path if none exists. Only IOException counts as locked; other
+                // exceptions propagate.
+                stream = file.Open(FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
             }
             catch (IOException)
             {
