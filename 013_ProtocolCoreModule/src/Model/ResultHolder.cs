@@ -241,7 +241,10 @@ namespace ProtocolCoreModule.Model
 
         public void AddFrame(FrameStructure frame)
         {
-            FrameCollection.Add(frame);
+            lock (lockerobj)
+            {
+                FrameCollection.Add(frame);
+            }
         }
 
         public void PushBuffer()
@@ -251,9 +254,12 @@ namespace ProtocolCoreModule.Model
         public void AddToResult(FrameStructure frame)
         {
             // Frames are numbered 0, 1, 2… in arrival order. AddFrame adds without numbering.
-            frame.Index = indexer;
-            indexer++;
-            FrameCollection.Add(frame);
+            lock (lockerobj)
+            {
+                frame.Index = indexer;
+                indexer++;
+                FrameCollection.Add(frame);
+            }
             // The trigger bounds are inclusive. For example, with TriggerTime 5.0 a frame spanning
             // 4.8 to 5.2 matches, and so does one ending exactly at 5.0. Clearing Triggerset keeps
             // the first matching frame as TriggerPacket until the trigger is armed again.
