@@ -305,6 +305,11 @@ namespace ProtocolCoreModule.Model
                             }
                             else if (pointer.Command == 10 || pointer.Command == 9) //CMD type 싱글로 일 때
                             {
+                                if (kvPair.Key == eKeywords.Error)
+                                {
+                                    pointer.Error = kvPair.Value;
+                                    pointer.LastKeyword = eKeywords.Error;
+                                }
                             }
                             else if (kvPair.Key == eKeywords.Error) // 잘못된 String값일 때
                             {
@@ -634,7 +639,9 @@ namespace ProtocolCoreModule.Model
                     {
                         // A token that maps to no keyword rejects the whole line. Tokens are
                         // matched case-insensitively, so "Script" and "script" map to the same
-                        // keyword.
+                        // keyword, and a keyword given twice rejects the line too.
+                        if (keyValuePair.ContainsKey(keyword))
+                            return false;
                         keyValuePair.Add(keyword, pair.Value);
                     }
                     else
