@@ -174,7 +174,7 @@ namespace ProtocolCoreModule.Model
                 }
                 int startfileIndex = 0;
                 int stopfileIndex = 0;
-                int stopIndex = 0;
+                int stopIndex = _TraceDictionary.Count - 1;
                 if (_TraceDictionary.Count > 0)
                 {
                     // Finds the first entry whose span holds startTimeStamp. If none does, the
@@ -189,8 +189,8 @@ namespace ProtocolCoreModule.Model
                     }
                     startfileIndex = stopfileIndex;
                     // From there, finds the first entry whose span holds stopTimeStamp. If none
-                    // does, stopIndex stays 0, so only a window starting in entry 0 fetches
-                    // anything.
+                    // does, stopIndex stays at the last entry, and the samples are filtered by
+                    // time below.
                     for (; startfileIndex < _TraceDictionary.Count; startfileIndex++)
                     {
                         if (stopfileIndex == -1)
@@ -251,21 +251,21 @@ namespace ProtocolCoreModule.Model
                         GMSBCounter = bufferTofetch[k].MSBCounter;
                         prevMsb2 = bufferTofetch[k].StartMsb;
                         // For example, StartMsb 10 and MSBCounter 3 give 3 * 262144 + 10 = 786442.
-                        ulong blockOffset = (ulong)(262144 * GMSBCounter);
+                        ulong blockOffset = (ulong)(262144L * GMSBCounter);
                         curTimeblock += blockOffset;
                         // startoffset and stopoffset are byte offsets into the whole file, read
                         // one 4-byte word at a time.
                         for (int i = bufferTofetch[k].startoffset; i <= bufferTofetch[k].stopoffset; i += 4)
                         {
-                            if (tbuffer[i] == 255)
-                            {
-                                break;
-                            }
                             // A file offset on a 32768 boundary is a block header. Adding 60 plus
                             // the loop's step of 4 skips its 64 bytes.
                             if (i % 32768 == 0)
                             {
                                 i += 60;
+                                continue;
+                            }
+                            if (tbuffer[i] == 255)
+                            {
                                 continue;
                             }
                             if ((tbuffer[i] & 0xFF) == 128 && (tbuffer[i + 1] & 0xFC) == 0)
@@ -279,7 +279,7 @@ namespace ProtocolCoreModule.Model
                                     GMSBCounter++;
                                 }
                                 prevMsb2 = curMsb2;
-                                curTimeblock = (ulong)(262144 * GMSBCounter + curMsb2);
+                                curTimeblock = (ulong)(262144L * GMSBCounter + curMsb2);
                             }
                             else if ((tbuffer[i] & 0x80) == 0 && isFileFound)
                             {
@@ -291,7 +291,7 @@ namespace ProtocolCoreModule.Model
                                 {
                                     curMsb2++;
                                     prevMsb2 = curMsb2;
-                                    curTimeblock = (ulong)(262144 * GMSBCounter + curMsb2);
+                                    curTimeblock = (ulong)(262144L * GMSBCounter + curMsb2);
                                     TimeStamp = (double)(((curTimeblock << 12) | (uint)((tbuffer[i] & 0x1F) << 7) | (uint)((tbuffer[i + 1] & 0xFE) >> 1)) * 1E-09 * 2.5);
                                 }
                                 prevTimeStamp = TimeStamp;
@@ -468,7 +468,7 @@ namespace ProtocolCoreModule.Model
                                         oCounter++;
                                     }
                                     prevMSB = curMSB;
-                                    msbTimeStamp = (ulong)(262144 * oCounter + curMSB);
+                                    msbTimeStamp = (ulong)(262144L * oCounter + curMSB);
                                 }
                                 else if ((SessionBuffereach[i] & 0x80) == 0)
                                 {
@@ -499,7 +499,7 @@ namespace ProtocolCoreModule.Model
                                     {
                                         curMSB++;
                                         prevMSB = curMSB;
-                                        msbTimeStamp = (ulong)(262144 * oCounter + curMSB);
+                                        msbTimeStamp = (ulong)(262144L * oCounter + curMSB);
                                         curTimeStamp = (double)(((msbTimeStamp << 12) | (uint)((SessionBuffereach[i] & 0x1F) << 7) | (uint)((SessionBuffereach[i + 1] & 0xFE) >> 1)) * 1E-09 * 2.5);
                                     }
                                     PrevTimeStamp = curTimeStamp;
@@ -595,7 +595,7 @@ namespace ProtocolCoreModule.Model
                         oCounter++;
                     }
                     prevMSB = curMSB;
-                    msbTimeStamp = (ulong)(262144 * oCounter + curMSB);
+                    msbTimeStamp = (ulong)(262144L * oCounter + curMSB);
                 }
                 else if ((_bytes[i] & 0x80) == 0)
                 {
@@ -611,7 +611,7 @@ namespace ProtocolCoreModule.Model
                     {
                         curMSB++;
                         prevMSB = curMSB;
-                        msbTimeStamp = (ulong)(262144 * oCounter + curMSB);
+                        msbTimeStamp = (ulong)(262144L * oCounter + curMSB);
                         curTimeStamp = (double)(((msbTimeStamp << 12) | (uint)((_bytes[i] & 0x1F) << 7) | (uint)((_bytes[i + 1] & 0xFE) >> 1)) * 1E-09 * 2.5);
                     }
                     PrevTimeStamp = curTimeStamp;
@@ -687,13 +687,13 @@ namespace ProtocolCoreModule.Model
             // ReadFile.
             for (int i = 0; i < SessionBuffer.Length - 4; i += 4)
             {
-                if (SessionBuffer[i] == 255)
-                {
-                    continue;
-                }
                 if (i % 32768 == 0)
                 {
                     i += 60;
+                    continue;
+                }
+                if (SessionBuffer[i] == 255)
+                {
                     continue;
                 }
                 if ((SessionBuffer[i] & 0xFF) == 128 && (SessionBuffer[i + 1] & 0xFC) == 0)
@@ -707,7 +707,7 @@ namespace ProtocolCoreModule.Model
                         oCounter++;
                     }
                     prevMSB = curMSB;
-                    msbTimeStamp = (ulong)(262144 * oCounter + curMSB);
+                    msbTimeStamp = (ulong)(262144L * oCounter + curMSB);
                 }
                 else if ((SessionBuffer[i] & 0x80) == 0)
                 {
@@ -723,7 +723,7 @@ namespace ProtocolCoreModule.Model
                     {
                         curMSB++;
                         prevMSB = curMSB;
-                        msbTimeStamp = (ulong)(262144 * oCounter + curMSB);
+                        msbTimeStamp = (ulong)(262144L * oCounter + curMSB);
                         curTimeStamp = (double)(((msbTimeStamp << 12) | (uint)((SessionBuffer[i] & 0x1F) << 7) | (uint)((SessionBuffer[i + 1] & 0xFE) >> 1)) * 1E-09 * 2.5);
                     }
                     PrevTimeStamp = curTimeStamp;
