@@ -2,6 +2,7 @@ using ProtocolCoreModule.Interface;
 using ProtocolCoreModule.Structure;
 using System;
 using System.Runtime.InteropServices;
+using System.Threading;
 
 namespace ProtocolCoreModule
 {
@@ -15,18 +16,20 @@ namespace ProtocolCoreModule
     [ProgId("ProtocolCoreModule.SPMICOMInterface")]
     public class SPMICOMInterface : ICOMInterfaceSPMI, IDisposable
     {
+        private static int liveWrappers;
 
         public SPMICOMInterface()
         {
             // The result is discarded; this call only makes sure the shared host exists before any
             // forwarded call uses it.
             SPMIHostInterface.GetInstance();
+            Interlocked.Increment(ref liveWrappers);
         }
         ~SPMICOMInterface()
         {
-            // The host is shared, so collecting any one wrapper disposes the host used by every
-            // other wrapper.
-            Dispose();
+            // The host is shared, so it is disposed only when the last live wrapper is collected.
+            if (Interlocked.Decrement(ref liveWrappers) == 0)
+                Dispose();
         }
         public eResponseFlag EstablishConnection()
         {
