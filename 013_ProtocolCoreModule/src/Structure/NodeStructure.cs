@@ -77,6 +77,7 @@ namespace ProtocolCoreModule.Structure
             Interrupt = node.Interrupt;
             AddresSpace = node.AddresSpace;
             MasterMode = node.MasterMode;
+            _voltage = node._voltage;
         }
         #region Properties
         /// <summary>
