@@ -68,7 +68,7 @@ namespace ProtocolCoreModule.Structure
             set
             {
                 dataerrorPacket = value;
-                RaisePropertyChanged("ErrorPacket");
+                RaisePropertyChanged("DataErrorPacket");
             }
         }
 
