@@ -762,7 +762,9 @@ namespace ProtocolCoreModule.Model
                     if (GetKeywordFromToken(pair.Key, ref keyword))
                     {
                         // Two tokens that differ only in case, such as "freq:1 FREQ:2", map to the
-                        // same keyword, and Add throws. Nothing in this method catches it.
+                        // same keyword and fail the whole line.
+                        if (keyValuePair.ContainsKey(keyword))
+                            return false;
                         keyValuePair.Add(keyword, pair.Value);
                     }
                     else
