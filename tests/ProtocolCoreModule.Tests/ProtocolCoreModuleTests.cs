@@ -117,6 +117,10 @@ public class ProtocolCoreModuleTests
         Assert.Equal(0x10, access.RegAddress);
         Assert.Equal(new byte[] { 1, 2 }, access.Data);
         Assert.Equal(eSlaveType.Parity_Error, Assert.IsType<SlaveMessageCreator>(slave[1]).ResponseType);
+
+        // A keyword given twice in another letter case rejects the line.
+        Assert.Empty(new MasterScriptTranslator().GetPacketsFromText("Script:Bus Command:EXT_REG_WRITE slave:5 Slave:6"));
+        Assert.Empty(new SlaveScriptTranslator().GetPacketsFromText("Script:RegisterAccess register:10 Register:11"));
     }
 
     [Fact]
@@ -156,6 +160,40 @@ public class ProtocolCoreModuleTests
             Assert.Equal(0x08, sent[3][22]);
             Assert.Single(DeviceConfiguration.GetNodeList(eNodeType.Master));
             Assert.Empty(DeviceConfiguration.GetNodeList(eNodeType.SPMI_Slave));
+        }
+        finally
+        {
+            DeviceConfiguration.ClearAllDevices();
+        }
+    }
+
+    [Fact]
+    public void RemovingANodeLeavesEveryIdUnique()
+    {
+        SPMIHostInterface.GetInstance();
+        Assert.Equal(eResponseFlag.Success, SPMIHostInterface.EstablishConnection());
+        byte Add(eNodeType type, eDeviceType device, string id)
+        {
+            var node = new NodeStructure { NodeType = type, DeviceType = device, MasterMode = eMasterMode.Multiple, MID = id, UsId = id };
+            Assert.Equal(eResponseFlag.Success, DeviceConfiguration.addDeviceMethod(node, out byte nodeId));
+            return nodeId;
+        }
+        byte[] Ids(eNodeType type) => DeviceConfiguration.GetNodeList(type).Select(n => n.NodeId).OrderBy(n => n).ToArray();
+        try
+        {
+            DeviceConfiguration.ClearAllDevices();
+            var firstMaster = Add(eNodeType.Master, eDeviceType.External, "1");
+            Add(eNodeType.Master, eDeviceType.External, "2");
+            Assert.Equal(eResponseFlag.Success, DeviceConfiguration.removeDeviceMethod(firstMaster));
+            Add(eNodeType.Master, eDeviceType.External, "3");
+            Assert.Equal(new byte[] { 17, 18 }, Ids(eNodeType.Master));
+
+            var firstSlave = Add(eNodeType.SPMI_Slave, eDeviceType.Internal, "4");
+            Add(eNodeType.SPMI_Slave, eDeviceType.Internal, "5");
+            Add(eNodeType.SPMI_Slave, eDeviceType.External, "6");
+            Assert.Equal(eResponseFlag.Success, DeviceConfiguration.removeDeviceMethod(firstSlave));
+            Add(eNodeType.SPMI_Slave, eDeviceType.Internal, "7");
+            Assert.Equal(new byte[] { 1, 2, 9 }, Ids(eNodeType.SPMI_Slave));
         }
         finally
         {
