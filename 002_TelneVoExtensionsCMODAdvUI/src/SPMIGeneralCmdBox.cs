@@ -291,7 +291,7 @@ namespace TelneVo.Extensions.CMODAdvUI {
         private TelneVo.Library.GUI.TableLayoutPanel m_TableLayoutPanelRoot;
         private TelneVo.Library.GUI.TableLayoutPanel tableLayoutPanel16;
         private TelneVo.Library.GUI.ComboBox m_ComboBoxCommand;
-        private LookAndFeel.TorlaDex m_ButtonExecute;
+        private LookAndFeel.ADIButton m_ButtonExecute;
         private System.Windows.Forms.Label m_LabelResult;
         private TelneVo.Library.GUI.TableLayoutPanel tableLayoutPanel17;
         private System.Windows.Forms.Label m_LabelCmdByte;
@@ -321,7 +321,7 @@ namespace TelneVo.Extensions.CMODAdvUI {
             m_TextBoxRxData = new System.Windows.Forms.TextBox();
             tableLayoutPanel16 = new TelneVo.Library.GUI.TableLayoutPanel(components);
             m_ComboBoxCommand = new TelneVo.Library.GUI.ComboBox();
-            m_ButtonExecute = new LookAndFeel.TorlaDex();
+            m_ButtonExecute = new LookAndFeel.ADIButton();
             m_LabelResult = new System.Windows.Forms.Label();
             m_ErrorProvider = new System.Windows.Forms.ErrorProvider(components);
             m_TableLayoutPanelRoot.SuspendLayout();

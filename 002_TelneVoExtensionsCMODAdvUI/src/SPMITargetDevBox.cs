@@ -169,7 +169,7 @@ internal class SPMITargetDevBox : ExtUserControlBase {
     private TextBox m_TextBoxAddress;
     private TelneVo.Library.GUI.CheckBox m_CheckBoxLittleEndian;
     private Label m_LabelCommandBits;
-    private LookAndFeel.TorlaDex m_ButtonProbe;
+    private LookAndFeel.ADIButton m_ButtonProbe;
     private Label m_LabelProbeResult;
     private ErrorProvider m_ErrorProvider;
     private BackgroundWorker m_ProbeWorker;
@@ -182,7 +182,7 @@ internal class SPMITargetDevBox : ExtUserControlBase {
         m_TextBoxAddress = new TextBox();
         m_CheckBoxLittleEndian = new TelneVo.Library.GUI.CheckBox();
         m_LabelCommandBits = new Label();
-        m_ButtonProbe = new LookAndFeel.TorlaDex();
+        m_ButtonProbe = new LookAndFeel.ADIButton();
         m_LabelProbeResult = new Label();
         m_ErrorProvider = new ErrorProvider(components);
         m_ProbeWorker = new BackgroundWorker();

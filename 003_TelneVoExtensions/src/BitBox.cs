@@ -144,7 +144,7 @@ namespace TelneVo.Extensions
         public UIBoxProperty Property { get; private set; }
 
         protected string Title { get { return this.m_GroupBox.Text; } private set { this.m_GroupBox.Text = value; } }
-        protected SydaTra ToolTip { get { return this.m_ToolTip; } }
+        protected MaximToolTip ToolTip { get { return this.m_ToolTip; } }
 
         protected bool IsUpdateSuspended { get { return this.m_UpdateSuspendResumeControl.IsSuspended; } }
 
@@ -541,13 +541,13 @@ namespace TelneVo.Extensions
             this.m_GroupBox = new TelneVo.Library.GUI.GroupBox();
             this.m_TableLayoutPanelRoot = new TelneVo.Library.GUI.TableLayoutPanel(this.components);
             this.m_TableLayoutPanelButtons = new TelneVo.Library.GUI.TableLayoutPanel(this.components);
-            this.m_ButtonWrite = new TorlaDex();
-            this.m_ButtonWriteBurst = new TorlaDex();
-            this.m_ButtonRead = new TorlaDex();
-            this.m_ButtonReadBurst = new TorlaDex();
-            this.m_ButtonReset = new TorlaDex();
+            this.m_ButtonWrite = new ADIButton();
+            this.m_ButtonWriteBurst = new ADIButton();
+            this.m_ButtonRead = new ADIButton();
+            this.m_ButtonReadBurst = new ADIButton();
+            this.m_ButtonReset = new ADIButton();
             this.m_PanelBitUI = new System.Windows.Forms.Panel();
-            this.m_ToolTip = new SydaTra(this.components);
+            this.m_ToolTip = new MaximToolTip(this.components);
             this.m_GroupBox.SuspendLayout();
             this.m_TableLayoutPanelRoot.SuspendLayout();
             this.m_TableLayoutPanelButtons.SuspendLayout();
@@ -695,12 +695,12 @@ namespace TelneVo.Extensions
         private TelneVo.Library.GUI.GroupBox m_GroupBox;
         private TelneVo.Library.GUI.TableLayoutPanel m_TableLayoutPanelRoot;
         private TelneVo.Library.GUI.TableLayoutPanel m_TableLayoutPanelButtons;
-        private TorlaDex m_ButtonWrite;
-        private TorlaDex m_ButtonWriteBurst;
-        private TorlaDex m_ButtonRead;
-        private TorlaDex m_ButtonReadBurst;
-        private TorlaDex m_ButtonReset;
-        private SydaTra m_ToolTip;
+        private ADIButton m_ButtonWrite;
+        private ADIButton m_ButtonWriteBurst;
+        private ADIButton m_ButtonRead;
+        private ADIButton m_ButtonReadBurst;
+        private ADIButton m_ButtonReset;
+        private MaximToolTip m_ToolTip;
         private System.Windows.Forms.Panel m_PanelBitUI;
 
         #endregion

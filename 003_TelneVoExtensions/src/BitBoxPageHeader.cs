@@ -27,11 +27,11 @@ namespace TelneVo.Extensions
         {
             this.components = new Container();
             this.m_TableLayoutPanelRoot = new TableLayoutPanel(this.components);
-            this.m_ButtonRead = new TorlaDex();
-            this.m_ButtonWrite = new TorlaDex();
-            this.m_ButtonReset = new TorlaDex();
+            this.m_ButtonRead = new ADIButton();
+            this.m_ButtonWrite = new ADIButton();
+            this.m_ButtonReset = new ADIButton();
             this.m_CheckBoxIncludeRCRegisters = new CheckBox();
-            this.m_ButtonAutoRead = new TorlaDex();
+            this.m_ButtonAutoRead = new ADIButton();
             this.m_EveryTimeBox = new EveryTimeBox();
             this.m_TableLayoutPanelAutoRead = new TableLayoutPanel(this.components);
             this.m_ToolTip = new ToolTip(this.components);
@@ -168,13 +168,13 @@ namespace TelneVo.Extensions
 
         private TableLayoutPanel m_TableLayoutPanelRoot;
 
-        private TorlaDex m_ButtonRead;
-        private TorlaDex m_ButtonWrite;
+        private ADIButton m_ButtonRead;
+        private ADIButton m_ButtonWrite;
         private ToolTip m_ToolTip;
-        private TorlaDex m_ButtonReset;
+        private ADIButton m_ButtonReset;
         private CheckBox m_CheckBoxIncludeRCRegisters;
 
-        private TorlaDex m_ButtonAutoRead;
+        private ADIButton m_ButtonAutoRead;
         private EveryTimeBox m_EveryTimeBox;
         private TableLayoutPanel m_TableLayoutPanelAutoRead;
     }

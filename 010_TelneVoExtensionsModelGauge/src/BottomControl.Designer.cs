@@ -16,7 +16,7 @@ namespace TelneVo.Extensions.ModelGauge
         private TelneVo.Library.GUI.TableLayoutPanel m_TableLayoutPanelRoot;
         private System.Windows.Forms.Label m_LabelConfigured;
         private TelneVo.Library.GUI.TableLayoutPanel m_TableLayoutPanelUsrInputs;
-        private TorlaDex m_ButtonRegisterSnapshot;
+        private ADIButton m_ButtonRegisterSnapshot;
         private System.Windows.Forms.ProgressBar m_ProgressBar;
         private ReadWorkerControl m_ReadWorkerControl;
         private LogFileControl m_LogFileControl;
@@ -40,7 +40,7 @@ namespace TelneVo.Extensions.ModelGauge
             this.m_TableLayoutPanelRoot = new TelneVo.Library.GUI.TableLayoutPanel(this.components);
             this.m_ProgressBar = new System.Windows.Forms.ProgressBar();
             this.m_TableLayoutPanelUsrInputs = new TelneVo.Library.GUI.TableLayoutPanel(this.components);
-            this.m_ButtonRegisterSnapshot = new LookAndFeel.TorlaDex();
+            this.m_ButtonRegisterSnapshot = new LookAndFeel.ADIButton();
             this.m_ReadWorkerControl = new TelneVo.Extensions.ModelGauge.ReadWorkerControl();
             this.m_LogFileControl = new TelneVo.Extensions.ModelGauge.LogFileControl();
             this.m_LabelConfigured = new System.Windows.Forms.Label();

@@ -4,8 +4,8 @@ using System.Windows.Forms;
 namespace LookAndFeel;
 
 /// <summary>
-/// The program's push button: flat, in the palette's blue. RALDARENButton and TorlaDex are the
-/// same button under other names.
+/// The program's push button: flat, in the palette's blue. RALDARENButton is the same button
+/// under another name.
 /// </summary>
 public class ADIButton : Button
 {
@@ -24,12 +24,5 @@ public class ADIButton : Button
 /// Same button as ADIButton.
 /// </summary>
 public class RALDARENButton : ADIButton
-{
-}
-
-/// <summary>
-/// Same button as ADIButton.
-/// </summary>
-public class TorlaDex : ADIButton
 {
 }

@@ -61,7 +61,7 @@ public class CmodAdvUITests : IDisposable
         Find<ByteComboBox>("m_ComboBoxCmdByte").SelectedNumber = cmd;
         Find<TextBox>("m_TextBoxTxData").Text = txData ?? "";
         Find<IntegerUpDown>("m_NumericUpDownRxLen").Value = rxLen;
-        Find<LookAndFeel.TorlaDex>("m_ButtonExecute").PerformClick();
+        Find<LookAndFeel.ADIButton>("m_ButtonExecute").PerformClick();
         Program_Harness.Pump(50);
     }
 
@@ -74,7 +74,7 @@ public class CmodAdvUITests : IDisposable
 
         Assert.Equal("SPMI", m_Page.PageTitle);
         Assert.Equal(new[] { "General Commands" }, m_Page.SubPageKeys);
-        var probe = Find<LookAndFeel.TorlaDex>("m_ButtonProbe");
+        var probe = Find<LookAndFeel.ADIButton>("m_ButtonProbe");
         var answer = Find<Label>("m_LabelProbeResult");
         foreach (var typed in new[] { Tuple.Create("0x4", "Present"), Tuple.Create("5", "Absent") })
         {
