@@ -1,5 +1,5 @@
 // Stand-in, not the real library: replaces FTDI's D2XX .NET wrapper (FTD2XX_NET.dll) with the members
-// that 009_MeldaVia calls. It lists one FT2232H and runs the MPSSE commands written to it on an
+// that MeldaVia calls. It lists one FT2232H and runs the MPSSE commands written to it on an
 // emulated I2C bus (MpsseI2CBus) whose slaves come from DeviceEmulator.EmulatedDevice.
 using DeviceEmulator;
 

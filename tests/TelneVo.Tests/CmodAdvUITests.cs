@@ -10,7 +10,7 @@ using Xunit;
 namespace TelneVo.Tests;
 
 /// <summary>
-/// The CMod Advanced UI tool window (002) from the program's start: Device > Connect via SPMI on
+/// The CMod Advanced UI tool window from the program's start: Device > Connect via SPMI on
 /// the sample data file (its USRCFGOVR shows the SPMI entry), the SPMI stand-in holding slave 4,
 /// then Options > CMod Advanced UI with its SPMI page.
 /// </summary>

@@ -15,7 +15,7 @@ using Xunit;
 namespace TelneVo.Tests;
 
 /// <summary>
-/// The Mapped Memory tool window (006) from the program's start: Tools > Mapped Memory on the
+/// The Mapped Memory tool window from the program's start: Tools > Mapped Memory on the
 /// sample data file, the FTDI stand-in holding the monitor at 0x50 and the scratchpad at 0xA0.
 /// </summary>
 public class MappedMemoryTests : IDisposable

@@ -15,7 +15,7 @@ using Xunit;
 namespace TelneVo.Tests;
 
 /// <summary>
-/// The ModelGauge client (010) from the program's start, a main client of the sample data file,
+/// The ModelGauge client from the program's start, a main client of the sample data file,
 /// connected to the FTDI stand-in: the gauge at 0x6C, its NV slave at 0x16.
 /// </summary>
 public class ModelGaugeTests : IDisposable

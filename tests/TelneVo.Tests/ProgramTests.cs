@@ -44,7 +44,7 @@ public class Program_Harness : IDisposable
         {
             var beside = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TelneVo.DAT");
             return File.Exists(beside) ? beside
-                : Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../008_TelneVo/Data/TelneVo.DAT"));
+                : Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../TelneVo/Data/TelneVo.DAT"));
         }
     }
 

@@ -12,7 +12,7 @@ using MsgBoxForm = TelneVo.Library.GUI.MsgBoxForm;
 namespace TelneVo.Tests;
 
 /// <summary>
-/// The register pages (003) as the program's main client: the sample data file's "EXTUI@REGPAGES"
+/// The register pages as the program's main client: the sample data file's "EXTUI@REGPAGES"
 /// table built into bit boxes by BitBoxPagesClient, from the program's start on the FTDI stand-in.
 /// Buttons are clicked as the user clicks them; error boxes are answered by the harness.
 /// </summary>

@@ -127,7 +127,7 @@ namespace TelneVo.Extensions
 
     protected BitTuple ConnectBits (string displayName, Bit intBit, Bit maskBit, Bit clrBit, int intVal = 1, int maskVal = 1, int clrVal = 1)
     {
-      // 004's InterruptBitTuple keeps a missing bit as null in its position, so the clear bit is
+      // TelneVo.Data's InterruptBitTuple keeps a missing bit as null in its position, so the clear bit is
       // never taken for the mask.
       var bitTuple = new InterruptBitTuple (displayName, intBit, maskBit, clrBit, intVal, maskVal, clrVal);
 

@@ -10,7 +10,7 @@ REG = ["NAME", "ADDRESS", "ACCESSTYPE", "RESETVALUE", "RESETABLE", "INVISIBLE", 
 BIT = ["REGISTER", "BIT", "NAME", "DESCRIPTION", "ACCESSTYPE", "RESETABLE", "SIGNBIT", "TIP", "TYPE", "VALUES",
        "GROUP", "GAUGE_BIND", "TIMETO_LABEL_BIND", "TEMP", "DOMAIN"]
 
-# ModelGauge (010) registers of the fuel gauge: (name, address, group, bit name, values formula, signed,
+# ModelGauge registers of the fuel gauge: (name, address, group, bit name, values formula, signed,
 # GAUGE_BIND, TIMETO_LABEL_BIND). VALUES "=formula [unit]": X is the raw value, RSENSE and TASKPERIOD
 # come from the slave's ENVVARS (GUI Settings changes them).
 MG_REGS = [
@@ -185,7 +185,7 @@ TABLES += [
     ("EXTUI@FGSTATUS", KV, [("ID", "FGSTATUS"), ("NAME", "Gauge Status"), ("VERSION", "1.0"), ("SLAVE", "FG"),
                             ("NVSLAVE", "FG-NV"), ("ALERTS", "VALRTTH.VMAX | VALRTTH.VMIN"),
                             ("STATUSBOX", "[STATUS.POR, NAME=Status, TAB=Main]")]),
-    # Register pages (003 BitBoxPagesClient): one row per box section, KEY the section kind with an
+    # Register pages (BitBoxPagesClient): one row per box section, KEY the section kind with an
     # optional _n suffix, VALUE the section's items; PROP gives the box's NAME, TAB and CELL (row:column).
     ("EXTUI@REGPAGES", KV, [("ID", "REGPAGES"), ("NAME", "Registers"), ("VERSION", "1.0"), ("SLAVE", "FG"),
         ("VERSION_BIT", "[PROP=[NAME=Version, TAB=Main, CELL=0:0], TITLE='TVX1000 ', "
@@ -202,7 +202,7 @@ TABLES += [
                           "[CHG_INT.TEMP_I@CHARGER|CHG_INT_MASK.TEMP_M@CHARGER|CHG_INT_CLR.TEMP_C@CHARGER, 1, 1, 1, Temperature]]"),
         ("INTERRUPT_REG", "[PROP=[NAME=Charger Interrupts, TAB=Interrupts, CELL=1], INTREG=[CHG_INT@CHARGER, 1], "
                           "CLRREG=[CHG_INT_CLR@CHARGER, 1]]")]),
-    # ModelGauge (010): DEVICE names its flag bits as [bit, asserted value]. LDMDL_BIT and WRACC_EN_BIT
+    # ModelGauge: DEVICE names its flag bits as [bit, asserted value]. LDMDL_BIT and WRACC_EN_BIT
     # are left out: the emulated device is a plain register memory with no firmware to clear LdMdl.
     # LDMDL_CONFIG: ALIAS maps .ini names to registers, UNLOCK/LOCK the model-access commands,
     # REWRITE the registers rewritten after a load, DATA_ROW the model table rows.
