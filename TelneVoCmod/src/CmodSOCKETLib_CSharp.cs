@@ -199,12 +199,12 @@ namespace TelneVo.Cmod
                     var table = SOCKETTables;
                     // A one-element array is passed by ref, so SOCKETScan may replace it with a
                     // longer one.
-                    string[] AllTceptions = new string[1];
+                    string[] AllPorts = new string[1];
 
-                    if (SOCKETDatalink.SOCKETScan(ref AllTceptions))
+                    if (SOCKETDatalink.SOCKETScan(ref AllPorts))
                     {
                         Firmware_OnCmodLogComment(@"SOCKETScan  true");
-                        foreach (var Port in AllTceptions)
+                        foreach (var Port in AllPorts)
                         {
                             // Each entry needs at least four comma-separated fields, mapped in
                             // order to Index, Serial, ID and Desc. For example, "0,A1,2,Board"
