@@ -127,8 +127,8 @@ namespace TelneVo.Extensions
 
     protected BitTuple ConnectBits (string displayName, Bit intBit, Bit maskBit, Bit clrBit, int intVal = 1, int maskVal = 1, int clrVal = 1)
     {
-      // TelneVo.Data's InterruptBitTuple keeps a missing bit as null in its position, so the clear bit is
-      // never taken for the mask.
+      // TelneVo.Data's InterruptBitTuple keeps a missing bit as null in its position, so the clear
+      // bit is never taken for the mask.
       var bitTuple = new InterruptBitTuple (displayName, intBit, maskBit, clrBit, intVal, maskVal, clrVal);
 
       // The tuple must be recorded here. InstallBitsPanel builds controls only from
