@@ -41,16 +41,6 @@ public class DataLoadTests : IDisposable
         Data.Deinitialize();
     }
 
-    static string SamplePath
-    {
-        get
-        {
-            var beside = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TelneVo.DAT");
-            return File.Exists(beside) ? beside
-                : Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../TelneVo/Data/TelneVo.DAT"));
-        }
-    }
-
     /// <summary>MainForm_Load's data steps, then MainForm_LoadProgramData's.</summary>
     static void Load(string path, string type = "DAT")
     {
@@ -93,9 +83,9 @@ public class DataLoadTests : IDisposable
     [Fact]
     public void Job1_LoadsSampleDataFile()
     {
-        Assert.Equal("DAT", DataFileDescriptor.MatchFileHeader(SamplePath).ToString());
-        Assert.True(DataLoad.ContainsHeaderTable(DataFileDescriptor.AllDescriptors.First(), SamplePath));
-        Load(SamplePath);
+        Assert.Equal("DAT", DataFileDescriptor.MatchFileHeader(Program_Harness.SamplePath).ToString());
+        Assert.True(DataLoad.ContainsHeaderTable(DataFileDescriptor.AllDescriptors.First(), Program_Harness.SamplePath));
+        Load(Program_Harness.SamplePath);
 
         Assert.Equal("TVX1000", Data.Header.MaximProductName);
         Assert.Equal("1.0", Data.Header.DataVersion);
@@ -199,7 +189,7 @@ public class DataLoadTests : IDisposable
     [Fact]
     public void Job3_RegisterAccessOnTheFtdiStandIn()
     {
-        Load(SamplePath);
+        Load(Program_Harness.SamplePath);
         Connect();
         Assert.True(S("FG").Detect(CmodComm.Current));
         Assert.False(S("FG-NV").Detect(CmodComm.Current));
@@ -247,7 +237,7 @@ public class DataLoadTests : IDisposable
     [Fact]
     public void Job4_RegisterExpressions()
     {
-        Load(SamplePath);
+        Load(Program_Harness.SamplePath);
         var fg = S("FG");
         var pad = S("SCRATCHPAD");
 

@@ -36,7 +36,7 @@ public class LoadControlTests : IDisposable
 
         using (var loader = new DataLoad())
         {
-            loader.OpenDataFile(DataFileDescriptor.MatchType("DAT"), SamplePath);
+            loader.OpenDataFile(DataFileDescriptor.MatchType("DAT"), Program_Harness.SamplePath);
             ProgramData.Current.Initialize(loader.HeaderTable);
             ProgramData.Current.Device.AddSlaves(loader.CreateSlaves(ProgramData.Current.Header.SlaveDescriptions));
             ProgramData.Current.ImportExtUIData(loader.ExtUIDataTables);
@@ -58,16 +58,6 @@ public class LoadControlTests : IDisposable
         m_Form.Dispose();
         ProgramData.Current.Deinitialize();
         Environment.SetEnvironmentVariable("TELNEVO_DEVICE_FILE", m_OldDeviceFile);
-    }
-
-    static string SamplePath
-    {
-        get
-        {
-            var beside = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TelneVo.DAT");
-            return File.Exists(beside) ? beside
-                : Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../TelneVo/Data/TelneVo.DAT"));
-        }
     }
 
     static IEnumerable<Control> All(Control parent)
