@@ -2026,10 +2026,12 @@ namespace TelneVo.Data {
                     case BusType.I2C:
                         // The lowest bit of each I2C address is cleared, so 0x48 and 0x49 both
                         // probe 0x48 and are tried once. The first address that answers is kept.
-                        foreach (int address in this.m_Addresses[BusType.I2C].Select(_addr => (int)("0x" + _addr).ConvertUnsigned() & (~1)).Distinct().ToArray()) {
-                            if (cmodcomm.I2CExists(address)) {
-                                m_ProbedAddresses[BusType.I2C] = address;
-                                return true;
+                        if (this.m_Addresses.ContainsKey(BusType.I2C)) {
+                            foreach (int address in this.m_Addresses[BusType.I2C].Select(_addr => (int)("0x" + _addr).ConvertUnsigned() & (~1)).Distinct().ToArray()) {
+                                if (cmodcomm.I2CExists(address)) {
+                                    m_ProbedAddresses[BusType.I2C] = address;
+                                    return true;
+                                }
                             }
                         }
                         return false;

@@ -129,7 +129,7 @@ public class DataLoadTests : IDisposable
         Assert.Contains(AppData.DataLoadLog.Lines(DataLoadLogType.DEBUG), _line => _line.Contains("Slave FG: deprecated OLDREG removed"));
     }
 
-    static string WriteDataFile(params string[] slaves)
+    internal static string WriteDataFile(params string[] slaves)
     {
         using (var set = new DataSet("TelneVoData"))
         {
@@ -232,6 +232,12 @@ public class DataLoadTests : IDisposable
 
         CmodComm.Current.ConnClose();
         Assert.Throws<TelneVo.Library.Exceptions.CMODNotConnectedException>(() => fg["STATUS"].ReadDev());
+
+        // A slave with SPMI addresses only, on the I2C bus by default, is simply not found.
+        Data.Deinitialize();
+        Load(WriteDataFile("NAME=A; SPMIADDR=04"));
+        Connect();
+        Assert.False(S("A").Detect(CmodComm.Current));
     }
 
     [Fact]
