@@ -193,7 +193,7 @@ namespace TelneVo
             // Creates slaves from the header's descriptions. For each slave it then imports
             // registers, register descriptions and UI data, and removes deprecated entries, in
             // that order. The shared batch, UI and ext UI tables come last. Any exception
-            // deinitializes program data and is not rethrown, so startup goes on with that data.
+            // deinitializes program data and is rethrown, so the startup worker aborts with it.
             MainForm_ShowStartupProgress("Loading device data ...");
 
             try
@@ -231,6 +231,7 @@ namespace TelneVo
             catch
             {
                 this.ProgramData.Deinitialize();
+                throw;
             }
         }
 
@@ -886,14 +887,15 @@ namespace TelneVo
                 AppData.DataLoadLog.ElapsedTime(stopwatch, "Startup: Background Worker Completion");
 
                 // Worker failures are not thrown here. They surface through ExceptionAborted and
-                // Exception, and the form then shows the error and closes.
+                // Exception, and the form then shows the error and closes. A step's error comes
+                // back through Invoke, wrapped where Invoke wraps it, so its base is shown.
                 if (worker.ExceptionAborted)
                 {
                     SetStatusMessage("Data load failed");
 
                     this.MainForm_CloseSplashScreen();
 
-                    ErrMsgBox.Show(this, worker.Exception, "Startup " + AppData.ExeFileName);
+                    ErrMsgBox.Show(this, worker.Exception.GetBaseException(), "Startup " + AppData.ExeFileName);
 
                     this.Close();
 

@@ -175,7 +175,7 @@ public class ProgramTests : IDisposable
     }
 
     [Fact]
-    public void Start_NoDataFile_ReportsAndCloses()
+    public void Start_DataFileMissingOrBroken_ReportsAndCloses()
     {
         AppData.UserConfigs.ProgramOpts.DataFilePath = Path.Combine(Path.GetTempPath(), "no-such-file.DAT");
         h.Expect<MsgBoxForm>(DialogResult.OK);
@@ -184,6 +184,15 @@ public class ProgramTests : IDisposable
 
         Assert.StartsWith("MsgBoxForm: File Not Found | Could not find data file", h.Seen.Single());
         Assert.False(main.Visible);
+        Assert.True(main.IsDisposed || !Application.OpenForms.Cast<Form>().Contains(main));
+
+        // A slave of the data file that cannot be made is reported too, not passed over.
+        AppData.UserConfigs.ProgramOpts.DataFilePath = DataLoadTests.WriteDataFile("ADDR=6C");
+        h.Expect<MsgBoxForm>(DialogResult.OK);
+
+        main = h.Start();
+
+        Assert.Contains("NAME key is not found.", h.Seen.Last());
         Assert.True(main.IsDisposed || !Application.OpenForms.Cast<Form>().Contains(main));
     }
 
