@@ -544,6 +544,8 @@ namespace ProdigyCaptureTrayApplication.ViewModel
                 {
                     throw new AppException("Send failed", new Exception("Unknown Error While Sending Trigger"));
                 }
+
+                NotifyMessage("Capture Started", "");
             }
             
             catch (Exception ex)
@@ -554,8 +556,6 @@ namespace ProdigyCaptureTrayApplication.ViewModel
                 isTiggerFound = false;
                 NotifyMessage(ex);
             }
-
-            NotifyMessage("Capture Started", "");
         }
 
         void NotifyMessage(string title, string message)

@@ -139,10 +139,17 @@ public class LiveCaptureTests
             Assert.False(capture.IsCapturing);
             Assert.Equal("Capture Stopped", capture.Notification.Title);
             Assert.Equal(0x03, AnalyserEmulator.Instance.Received.Last()[0]);
+
+            // A trigger that does not reach the analyser is reported, not announced as started.
+            Attach(false);
+            tray.StartCaptureCommand.Execute(null);
+            Assert.False(capture.IsCapturing);
+            Assert.Equal(("Send failed", TypeOfMessage.Error), (capture.Notification.Title, capture.Notification.MessageType));
             capture.Dispose();
         }
         finally
         {
+            Attach(true);
             (service.OnConnect, service.OnEstablishLink, service.OnGetTrigger, service.OnExerciserPacket, service.OnSetFilePath) = handlers;
         }
     }
