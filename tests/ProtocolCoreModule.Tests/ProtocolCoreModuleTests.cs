@@ -136,6 +136,12 @@ public class ProtocolCoreModuleTests
         Assert.Equal(new byte[] { 0x00, 0x01 }, new[] { step[0], step[2] });
         Assert.Equal(new byte[] { 3, 0x42, 0xA5, 0x3C }, step.Skip(6).ToArray());
 
+        // A Sys step is 22 bytes after its index whatever it sets; a voltage alone goes at byte 18.
+        byte[] Sys(SysCreator sys) => HardwareFactoryConverter.GetMasterScriptBytes(new IScript[] { sys })[0].Skip(23).ToArray();
+        var volt = Sys(new SysCreator { Volt = 1.2, tIMG = -1, TCO = -1, tDC = -1 });
+        Assert.Equal((22, 0x71), (volt.Length, volt[18]));
+        Assert.Equal(22, Sys(new SysCreator { tIMG = -1, TCO = -1, tDC = -1 }).Length);
+
         var slavePackets = HardwareFactoryConverter.GetSlaveScriptBytes(
             new SlaveScriptTranslator().GetPacketsFromText("Script:RegisterAccess Register:10 Data:01-02").ToArray(), 9);
         Assert.Equal(0x13, slavePackets[0][0]);

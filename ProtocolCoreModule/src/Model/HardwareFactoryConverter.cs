@@ -1262,7 +1262,6 @@ namespace ProtocolCoreModule.Model
                     result.Add(0x00);
                     result.Add(0x00);
                     result.Add(0x00);
-                    result.Add(0x00);
                     if (voltageLookup.ContainsKey(sc.Volt))
                     {
                         result.Add(Convert.ToByte(voltageLookup[sc.Volt]));
@@ -1282,6 +1281,7 @@ namespace ProtocolCoreModule.Model
                         result.Add(0x00);
                     }
                     result.Add(0xA0);
+                    result.Add(0x00);
                     result.Add(0x00);
                     result.Add(0x00);
                     result.Add(0x00);
