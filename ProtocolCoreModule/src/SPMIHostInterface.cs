@@ -653,7 +653,7 @@ namespace ProtocolCoreModule
 
         public static eResponseFlag GenerateReport(string path, int startIndex = -1, int stopIndex = -1)
         {
-            return report.GenerateReport(path, false, -1, -1);
+            return report.GenerateReport(path, false, startIndex, stopIndex);
         }
 
         /// <summary>

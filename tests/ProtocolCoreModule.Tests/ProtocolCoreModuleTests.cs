@@ -223,6 +223,10 @@ public class ProtocolCoreModuleTests
         var good = lines[1].Split(',');
         Assert.Equal(new[] { "0x05", "EXT_REG_WRITE", "10000kHz", "0x01", "0x42", "0xA5 0x3C", "Pass" }, good.Skip(4).Where((_, i) => i != 1).ToArray());
         Assert.EndsWith(",0x55,Error", lines[2]);
+        // An explicit range counts from the first frame, 0, and ends at most at the last.
+        Assert.Equal(eResponseFlag.Success, SPMIHostInterface.GenerateReport(report, 0, 1));
+        Assert.Equal(lines, File.ReadAllLines(report));
+        Assert.Equal(eResponseFlag.Invalid_Data, SPMIHostInterface.GenerateReport(report, 0, 2));
         Assert.Equal(eResponseFlag.Directory_Not_Exist, SPMIHostInterface.GenerateReport(Path.Combine(NewFolder(), "missing", "report.csv")));
     }
 

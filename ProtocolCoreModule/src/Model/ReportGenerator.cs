@@ -53,19 +53,19 @@ namespace ProtocolCoreModule.Model
             // both indexes are equal to -1
             if (startIndex == -1 && stopIndex == -1)
             {
-                // Both -1 selects every frame, including index 0. Otherwise the range must satisfy
-                // 1 <= start < stop <= count - 1. With 10 frames, (1, 9) exports 9 frames, while
-                // (0, 5) and (3, 3) are rejected.
+                // Both -1 selects every frame. Otherwise the range must satisfy
+                // 0 <= start < stop <= count - 1. With 10 frames, (0, 9) exports all 10 and (1, 9)
+                // exports 9, while (3, 3) is rejected.
                 startIndex = 0;
                 stopIndex = resultHolder.FrameCollection.Count() - 1;
             }
             // If both indexes have value 0, return
             else if (startIndex == 0 && stopIndex == 0)
             { return eResponseFlag.Invalid_Data; }
-            // Check startIndex >= 1
+            // Check startIndex >= 0
             // Check stopIndex <= count - 1
             // Check stopIndex >= startIndex
-            else if (startIndex <= 0
+            else if (startIndex < 0
                 || stopIndex >= resultCollection.Count()
                 || startIndex >= stopIndex)
             { return eResponseFlag.Invalid_Data; }
