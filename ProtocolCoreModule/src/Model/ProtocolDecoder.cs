@@ -34,6 +34,7 @@ namespace ProtocolCoreModule.Model
         private Boolean preProcessorThreadRunning = false;
         private Task preProcessorThread;
         private Boolean decodeStart = false;
+        private readonly object decodeLock = new object();
         private ResultHolder resultHolder;
         public delegate void OnDecodingComplete();
         /// <summary>
@@ -54,16 +55,19 @@ namespace ProtocolCoreModule.Model
 
         /// <summary>
         /// The chunk is queued first, and a decode task starts only if none is running; a running
-        /// task picks it up from the queue. An empty array is queued too and marks the end of data
-        /// for DecodeData.
+        /// task picks it up from the queue, or starts the next task as it ends. An empty array is
+        /// queued too and marks the end of data for DecodeData.
         /// </summary>
         public void AddData(DiscreteWaveForm[] dwList)
         {
             qCEdgeBuffer.Enqueue(dwList);
 
-            if (!decodeStart)
+            lock (decodeLock)
             {
-                DecodeData();
+                if (!IsDecodeInProgress)
+                {
+                    DecodeData();
+                }
             }
 
         }
@@ -81,7 +85,7 @@ namespace ProtocolCoreModule.Model
         }
 
         /// <summary>
-        /// Setting decodeStart to false makes a running task leave its loop at the next dequeue.
+        /// Setting decodeStart to false makes a running task leave its loop before the next dequeue.
         /// The fresh queue means chunks added before the reset are never decoded.
         /// </summary>
         public void ExecuteReset()
@@ -97,9 +101,10 @@ namespace ProtocolCoreModule.Model
             preProcessorThreadRunning = false;
         }
         /// <summary>
-        /// Runs one background task that drains the queue chunk by chunk. decodeStart stays true
-        /// while it runs and returns to false in the finally block, so the next AddData starts a
-        /// new task. Exceptions from one chunk are swallowed and decoding moves on.
+        /// Runs one background task that drains the queue chunk by chunk. IsDecodeInProgress stays
+        /// true while it runs and returns to false in the finally block, which starts the next task
+        /// for a chunk queued meanwhile; otherwise the next AddData starts one. A chunk that throws
+        /// drops the buffered edges, and decoding moves on.
         /// </summary>
         public void DecodeData()
         {
@@ -111,9 +116,9 @@ namespace ProtocolCoreModule.Model
                 {
                     DiscreteWaveForm[] dwList = null;
                     bool pushSegBuffer = false;
-                    // TryDequeue runs before the decodeStart test, so a chunk taken after
-                    // ExecuteReset cleared the flag is dropped rather than decoded.
-                    while (qCEdgeBuffer.TryDequeue(out dwList) && decodeStart)
+                    // decodeStart is tested first, so after ExecuteReset cleared it no chunk of
+                    // the fresh queue is taken by this task.
+                    while (decodeStart && qCEdgeBuffer.TryDequeue(out dwList))
                     {
                         // An empty chunk with at most one buffered edge has nothing left to flush,
                         // so it is skipped.
@@ -165,14 +170,23 @@ namespace ProtocolCoreModule.Model
                         }
                         catch (Exception ex)
                         {
+                            // The same edges would fail again on every chunk, so they go.
+                            WfmManager.WfmEdgeBuffer.Clear();
                         }
                     }
                 }
                 catch { }
                 finally
                 {
-                    decodeStart = false;
-                    IsDecodeInProgress = false;
+                    lock (decodeLock)
+                    {
+                        decodeStart = false;
+                        IsDecodeInProgress = false;
+                        if (!qCEdgeBuffer.IsEmpty)
+                        {
+                            DecodeData();
+                        }
+                    }
                 }
             });
         }
