@@ -43,6 +43,11 @@ public sealed class MeldaViaFT232HMPSSETests : IDisposable
     [Fact]
     public void ConnectAndInitSucceed()
     {
+        // The data link made with its default arguments connects as well.
+        var plain = new FT232HMPSSED.MeldaViaFT232HMPSSEDataLink { CmodLogCommentToConsole = false };
+        Assert.True(plain.FTDIConnect(0));
+        plain.FTDIDisconnect();
+
         Connect();
         Assert.True(m_Link.IsConnected);
     }

@@ -87,9 +87,9 @@ namespace MeldaVia.FT232HMPSSED
             CmodBoardBannerRequiredPrefix
                 = myCmodBoardBannerRequiredPrefix;
 
-            // Stored as given. TryOpeningPort indexes entry 0, so the list must be non-null and
-            // non-empty before any connect.
-            BaudRateList = myBaudRateList;
+            // TryOpeningPort indexes entry 0; without a list given, a one-entry list stands in,
+            // as MeldaViaFT232HMPSSE gives.
+            BaudRateList = myBaudRateList ?? new uint[1];
 
             myFtdiDevice
                 = new FTD2XX_NET.FTDI();
