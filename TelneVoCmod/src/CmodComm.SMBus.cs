@@ -298,7 +298,7 @@ namespace TelneVo.Cmod
                 // separate transaction.
                 var wr = cmd.Concat(new byte[] { data.LowerByte(), data.UpperByte() }).ToArray();
 
-                if (!CmodCommLib.I2CHostWriteStop(address, wr, 2))
+                if (!CmodCommLib.I2CHostWriteStop(address, wr, (byte)wr.Length))
                     return false;
 
                 // -------------------------------------------------------
